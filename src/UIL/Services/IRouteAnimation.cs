@@ -1,0 +1,12 @@
+namespace ProGen.UIL.Services
+{
+    /// <summary>
+    /// Animate pairs with Hide; IDetailSource also declares an Animate method.
+    /// </summary>
+    public interface IRouteAnimation
+    {
+        void Animate();
+
+        void Hide();
+    }
+}
