@@ -242,7 +242,7 @@ internal sealed class ProfileGeometry
 		secondaryM44 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611597)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 	}
 	
-	private static readonly IParameter parameters;
+	private static readonly IParameter parameters = ProGen.CIL.Models.ServiceLocator.IMain.Par;
 	public Point2D ApplyTransform(Point2D point)
 	{
 		double x = point.X;

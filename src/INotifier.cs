@@ -1,3 +1,5 @@
+using DevExpress.Mvvm;
+
 public interface INotifier
 {
     void Info(string message, params object[] data);

@@ -1,5 +1,4 @@
 using ProGen.CIL.Contracts;
-using ProGen.CIL.Excepions;
 using ProGen.PLL;
 using System;
 using System.Collections.Generic;
@@ -93,12 +92,10 @@ internal sealed class HoleGrouper
 
 internal sealed class DetSet
 {
-    internal readonly KeyStore Options;
     internal static readonly IMain MainInstance;
     internal static readonly INotifier MessageService;
     internal readonly IList<IDetailSource> Dets;
     private readonly StringBuilder builder;
-    internal Layout Layout;
 
     internal DetSet(IList<IDetailSource> dets)
     {
@@ -123,7 +120,6 @@ internal sealed class DetSet
         channel.Invoke(stream, "0epI\"fJPQG", args);
     }
 
-    internal static Options DefaultOptions;
     internal IDetailSource Selected;
 }
 
@@ -343,6 +339,7 @@ namespace CncExport
             holder.container.Register(typeof(ISegment), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(ProGen.CIL.Geometry.Segment)));
             holder.container.Register(typeof(IContour), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(ProGen.CIL.Geometry.Contour)));
             holder.container.Register(typeof(ICnc), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(ProGen.PLL.CncVM)));
+            holder.container.Register(typeof(ProGen.CIL.Geometry.RouteStep), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(ProGen.CIL.Geometry.RouteStep)));
             holder.container.Register(typeof(EditFileNameRulesVM), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(EditFileNameRulesVM)));
             holder.container.RegisterSingleton(typeof(HoleReplacementRulesVM), DevExpress.Mvvm.POCO.ViewModelSource.GetPOCOType(typeof(HoleReplacementRulesVM)));
 
@@ -358,7 +355,7 @@ namespace CncExport
         public void InitializeComponent()
         {
             if (contentLoaded) return; contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/B;component/bject.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/ProGen;component/App.xaml", System.UriKind.Relative);
 
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }

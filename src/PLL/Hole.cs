@@ -2,6 +2,7 @@ using System;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 
 namespace ProGen.PLL
 {
@@ -11,7 +12,33 @@ namespace ProGen.PLL
     /// </summary>
     public class Hole : IHole
     {
-        private static IMain _main;
+        private static IMain _main = ServiceLocator.IMain;
+
+        /// <summary>
+        /// The container's constructor: SimpleInjector registers the POCO type by its one public
+        /// constructor and refuses one that takes numbers.
+        /// </summary>
+        public Hole()
+        {
+            CalcHash();
+        }
+
+        /// <summary>
+        /// Round holes are the only kind the panel model keeps, so isRound, r, dir and angle, which
+        /// the technology file gives for the outer sides 7 to 10, are read but not held.
+        /// </summary>
+        internal Hole(double dia, double dep, double x, double y, double z, int side, int kind, bool isRound,
+            double r = 0, int dir = 0, double angle = 0)
+        {
+            Dia = dia;
+            Dep = dep;
+            X = x;
+            Y = y;
+            Z = z;
+            Side = side;
+            Type = kind;
+            CalcHash();
+        }
 
         public string Hash { get; private set; }
         public virtual double X { get; set; }
@@ -22,6 +49,7 @@ namespace ProGen.PLL
         public virtual int Side { get; set; }
         public virtual int Type { get; set; }
         public virtual string Hint { get; set; }
+        public virtual bool Selected { get; set; }
 
         public int Order { get; set; }
 
@@ -99,6 +127,42 @@ namespace ProGen.PLL
         public void DelGroupY()
         {
             _main.SelectedDet.Spec.DeleteHoleGroup(Hash, HoleGroup.Axis2);
+        }
+
+        public IHole Clone()
+        {
+            var hole = new Hole(Dia, Dep, X, Y, Z, Side, Type, true) { Hint = Hint, Order = Order };
+            hole.SetHash(Hash);
+            return hole;
+        }
+
+        /// <summary>
+        /// Turns the hole with its panel, whose sizes are already the turned ones: left (x, y) to
+        /// (Len - y, x), right to (y, Wid - x), a turn over mirrors across Len or Wid.
+        /// </summary>
+        public void Rotate(RotationDir dir)
+        {
+            var spec = _main.SelectedDet.Spec;
+            double x = X, y = Y;
+            switch (dir)
+            {
+                case RotationDir.Left:
+                    X = spec.Len - y;
+                    Y = x;
+                    break;
+                case RotationDir.Right:
+                    X = y;
+                    Y = spec.Wid - x;
+                    break;
+                case RotationDir.Turn:
+                    if (_main.Par.TurnOverMode == 0)
+                        X = spec.Len - x;
+                    else
+                        Y = spec.Wid - y;
+                    break;
+            }
+            Side = RotateSide(Side, dir);
+            CalcHash();
         }
 
         /// <summary>

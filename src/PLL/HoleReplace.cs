@@ -41,6 +41,32 @@ namespace ProGen.PLL
             Dep = DepthSelector[$"{_dep}"];
         }
 
+        /// <summary>
+        /// Rebuilds a saved rule "{Side}@{Dia}@{Dep}@{Type}: {Side}@{NewDia}@{NewDep}@{NewType}", as
+        /// HoleReplacementRulesVM.CreateRules writes it; the left side gives the original values.
+        /// </summary>
+        protected HoleReplace(string key)
+        {
+            var rule = key.Split(": ");
+            var from = rule[0].Split('@');
+            var to = rule[1].Split('@');
+            _dia = double.Parse(from[1]);
+            double.TryParse(from[2], out _dep);
+            _type = int.Parse(from[3]);
+            Side = int.Parse(from[0]);
+            Dia = _dia;
+            Type = _type;
+            DepthSelector = new Dictionary<string, string>
+            {
+                { $"{_dep}", $"{_dep}" },
+                { "NONE", "НЕ СВЕРЛИТЬ" }
+            };
+            Dep = from[2];
+            NewDia = double.Parse(to[1]);
+            NewDep = double.Parse(to[2]);
+            NewType = int.Parse(to[3]);
+        }
+
         static HoleReplace()
         {
             var dia = Expression.Parameter(typeof(double));

@@ -5,7 +5,6 @@ using System.Linq;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.Native;
 using ProGen.CIL.Contracts;
-using ProGen.PLPros;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.CodeView.Extensions;
 

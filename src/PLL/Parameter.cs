@@ -14,6 +14,8 @@ using FastMember;
 using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm;
+using ProGen.UIL.Services;
+using ProGen.UIL.Views;
 
 namespace ProGen.PLL
 {
@@ -39,8 +41,8 @@ namespace ProGen.PLL
         IMain _main;
 
         /// <summary>
-        /// One-shot switch: when set, the next Save call writes nothing and resets it, so exactly
-        /// one save is skipped and later ones write again.
+        /// One-shot switch, set by Load: the next Save call writes nothing and resets it, so
+        /// exactly one save is skipped and later ones write again.
         /// </summary>
         bool _skipSave = false;
 
@@ -489,6 +491,54 @@ namespace ProGen.PLL
         }
 
 
+
+        /// <summary>
+        /// Reads the file that Save writes into this instance; without the file the defaults stay.
+        /// </summary>
+        [Browsable(false)]
+        public void Load()
+        {
+            var fileName = EmbeddedStrings.LookupString(1733599516);
+            if (!File.Exists(fileName))
+                return;
+
+            Parameter loaded;
+            using (var reader = new StreamReader(fileName, Encoding.UTF8))
+                loaded = (Parameter)_serializer.Deserialize(reader);
+            foreach (var member in _accessor.GetMembers())
+                _accessor[this, member.Name] = _accessor[loaded, member.Name];
+
+            // Colours travel in the file by name only.
+            EdgeList?.ForEach(t => t.Color = Color.FromName(t.ColorName));
+            _skipSave = true;
+        }
+
+        /// <summary>
+        /// Edits the CNC file-name pattern in a dialog; OK keeps and saves it.
+        /// </summary>
+        [Browsable(false)]
+        public void EditFileNameRules()
+        {
+            var vm = (EditFileNameRulesVM)Bootstrapper.GetInstance(typeof(EditFileNameRulesVM));
+            vm.CncFileName = FileNameRules ?? string.Empty;
+            if (WindowService.ShowDialog(nameof(EditFileNameRulesView), vm, "Название файла ЧПУ") != System.Windows.MessageBoxResult.OK)
+                return;
+            FileNameRules = vm.CncFileName;
+            Save();
+        }
+
+        /// <summary>
+        /// Edits the hole replacement rules of the open project in a dialog; OK applies them.
+        /// </summary>
+        [Browsable(false)]
+        public void HoleReplacementRules()
+        {
+            var vm = (HoleReplacementRulesVM)Bootstrapper.GetInstance(typeof(HoleReplacementRulesVM));
+            vm.Rules = HoleReplacment?.ToList() ?? new List<string>();
+            vm.ReadHoles();
+            if (WindowService.ShowDialog(nameof(HoleReplacementRulesView), vm, "Замена отверстий") == System.Windows.MessageBoxResult.OK)
+                vm.ApplyRules();
+        }
 
         /// <summary>
         /// Contour auto-routing always brings edge subtraction with it. The reverse does not hold:

@@ -27,6 +27,8 @@ namespace ProGen.PLL
 
         public IEnumerable< TypeInfo > Types { get; private set; }
 
+        private static T Get< T >( ) => ( T )Bootstrapper.GetInstance( typeof( T ) );
+
         public object CreateInstance( TypeInfo type = null )
         {
             // With a null or empty router list the user gets an error and null is returned, so no

@@ -19,7 +19,6 @@ namespace ProGen.PLL
     /// </summary>
     public class Specification : ISpecification
     {
-        private static IMain _main;
         private IDetailSource _det;
         private readonly IParameter _par;
         private IEnumerable<IHole> _origHoles;
@@ -52,16 +51,6 @@ namespace ProGen.PLL
             _grooveBegPoints = new ObservableCollection<Point2D>();
             _grooveEndPoints = new ObservableCollection<Point2D>();
             _par = parameter;
-        }
-
-        /// <summary>
-        /// One IMain is shared by all instances; it is created and initialized once, before the
-        /// class is first used.
-        /// </summary>
-        static Specification()
-        {
-            _main = new CIL.Main();
-            _main.Init();
         }
 
         /// <summary>
@@ -232,10 +221,7 @@ namespace ProGen.PLL
             _det = det;
 
             // Each Element(...) call below throws NullReferenceException when that element is
-            // missing.
-            Contour = new ProGen.CIL.Contour(node.Element("Contour"));
-            _grooves = new List<Groove>(node.Elements("Groove").Select(x => new Groove(x)));
-
+            // missing. Sizes and edges come first: the contour is built against them.
             Len = node.Element("Length").Value.ToType<double>();
             Wid = node.Element("Width").Value.ToType<double>();
             Thk = node.Element("Thickness").Value.ToType<double>();
@@ -244,6 +230,11 @@ namespace ProGen.PLL
             EdgeShift = node.Element("EdgeShift").Value.ToPoint2D();
             GrooveBegMove = node.Element("GrooveBeg").Value.ToType<double>();
             GrooveEndMove = node.Element("GrooveEnd").Value.ToType<double>();
+            Edges = node.Elements("Edge").Select(x => new Edge(x.Attribute("Side").Value.ToType<int>(), x.Attribute("Len").Value.ToType<double>()) { Mat = new EdgeMat(x) }).ToList();
+
+            Contour = new Contour(_par);
+            det.HasError = Contour.Recover(node.Element("Contour"), this);
+            _grooves = new List<Groove>(node.Elements("Groove").Select(x => Groove.FromElement(x, det)));
 
             // node.Value is the joined text of all descendants. Holes are read only when that text
             // is not exactly "0".
@@ -259,133 +250,26 @@ namespace ProGen.PLL
         }
 
         /// <summary>
-        /// Чтение данных из детали
-        /// </summary>
-        public void ReadData(IDetailSource det)
-        {
-            _det = det;
-
-            // Picks the smallest typical MaxSize that still covers Wid; sizes 16, 25 and 32 with
-            // Wid = 20 give 25. Min throws InvalidOperationException when no size is large enough.
-            Wid0 = _par.Spec.TypicalThickness.Where(t => t.MaxSize >= Wid).Min(t => t.MaxSize);
-
-            // Len0 is looked up the same way only when Len is below 300; otherwise it is 0.
-            Len0 = Len < 300
-                ? _par.Spec.TypicalThickness.Where(t => t.MaxSize >= Len).Min(t => t.MaxSize)
-                : 0;
-
-            // True exactly when Wid0 is 34 or less.
-            IsRectangle = Wid0 > 34 ? false : true;
-
-            Contour = det.Body.Faces.First().Contour.Clone();
-            GrooveList = new List<Groove>();
-
-            // Indent points are taken in pairs: the even index starts a groove and the next one
-            // ends it. An odd count makes ElementAt throw on the last pass. Points are appended
-            // without clearing, so a second call adds to the earlier ones.
-            for (var i = 0; i < Contour.P1.ToSegment(Contour.P2).GetIndentPoints(9).Count(); i += 2)
-            {
-                var shiftP = Contour.P1.ToSegment(Contour.P2).GetIndentPoints(9).ElementAt(i);
-                var shiftP1 = Contour.P1.ToSegment(Contour.P2).GetIndentPoints(9).ElementAt(i + 1);
-
-                _grooveBegPoints.Add(shiftP);
-                _grooveEndPoints.Add(shiftP1);
-
-            }
-
-            Edges = new List<Edge>();
-
-            foreach (var edge in det.Body.Faces.First().Edges)
-            {
-                // что бы не выводились нулевые ребра
-                if (Math.Round(edge.GetLength(), 1) == 0) continue;
-
-                var sideType = det.IsBlockDet ? det.GetSideType() : 1;
-
-                var offsetX = 0d;
-
-                if (sideType == 1)
-                {
-                    // Both rounded radii give the same offset, and any other radius leaves 0. This
-                    // applies only for sideType 1, which non-block details always have.
-                    switch (Math.Round(edge.Radius))
-                    {
-                        case 17: // Рассеянный шов
-                            offsetX = 9;
-                            break;
-                        case 8: // Плотный шов
-                            offsetX = 9;
-                            break;
-                    }
-                }
-
-                Point2D p1, p2, p1b, p2b;
-
-                // Ends are placed along the side from the offset and back by the edge length. The
-                // stored points lie 20 further along.
-                if (det.IsAngleDet && edge.IsLinear)
-                {
-                    p1 = det.CalcZeroNb(det.Side, offsetX);
-                    p2 = det.CalcZeroNb(det.Side, offsetX - edge.GetLength());
-
-                    p1b = det.CalcZeroNb(det.Side, offsetX + 20);
-                    p2b = det.CalcZeroNb(det.Side, offsetX + 20 - edge.GetLength());
-                }
-                else
-                {
-                    p1 = det.Contour.Closet(edge.P1.ToOrtho(det.Side).ToPoint2D()).P1;
-                    p2 = det.Contour.Closet(p1).P2;
-
-                    // Only the points shifted 9 in X are stored in the edge.
-                    p1b = (p1 + new Vector2D(9, 0));
-                    p2b = (p2 + new Vector2D(9, 0));
-
-                }
-
-                var edgeData = new Edge();
-                edgeData.BegPoint = p1b;
-                edgeData.EndPoint = p2b;
-
-
-                // Line edges keep no radius.
-                if (edge is LineEdge)
-                {
-                    edgeData.IsLine = true;
-                    Edges.Add(edgeData);
-                    continue;
-                }
-
-                edgeData.Radius = edge.Radius;
-                edgeData.IsLine = false;
-                Edges.Add(edgeData);
-
-            }
-
-            // First() throws when there is no material. Rectangular blocks always get "LDSP".
-            _kind = _main.Mats.First().Kind;
-
-            if (_det.IsBlockDet && det.IsRectBlock)
-                _kind = "LDSP";
-        }
-
-        /// <summary>
         /// Операция поворота фигуры
         /// </summary>
         [Command(false)]
         public void Rotate(RotationDir dir)
         {
-            // Only selected grooves and holes are turned.
-            foreach (var groove in GrooveList)
+            // The whole panel turns. Left and right swap the sizes first, since the contour,
+            // grooves and holes are mapped with the turned ones.
+            if (dir != RotationDir.Turn)
             {
-                if (groove.Selected)
-                    groove.Rotate(dir);
+                (Len, Wid) = (Wid, Len);
+                (Len0, Wid0) = (Wid0, Len0);
             }
 
+            Contour.Rotate(dir);
+
+            foreach (var groove in GrooveList)
+                groove.Rotate(dir);
+
             foreach (var hole in Holes)
-            {
-                if (hole.Selected)
-                    hole.Rotate(dir);
-            }
+                hole.Rotate(dir);
         }
 
         /// <summary>
@@ -394,11 +278,8 @@ namespace ProGen.PLL
         [Command(false)]
         public void ResetHoles()
         {
-            // Replaces _holes with a new collection built from _origHoles. Z is set to the detail
-            // center before the holes are passed to the detail.
+            // Replaces _holes with a new collection built from _origHoles.
             _holes = new ObservableCollection<IHole>(_origHoles.Select(t => t.Clone()));
-            _holes.SetZ(_det.Center.Z);
-            _det.AddHoles(_holes);
         }
 
         /// <summary>
@@ -446,17 +327,15 @@ namespace ProGen.PLL
         public void RemoveGroove()
         {
             // ToList takes a snapshot, because removing from GrooveList while enumerating it
-            // directly would throw. The body is rebuilt once, after all removals.
+            // directly would throw.
             foreach (var groove in GrooveList.Where(g => g.Selected).ToList())
             {
-                _det.Spec.ClearGroove();
+                ClearGroove();
                 GrooveList.Remove(groove);
 
                 // что бы удалился паз на модели
                 _det.Spec.Contour = _det.Spec.Contour;
             }
-
-            _det.BuildBody();
         }
 
         /// <summary>
@@ -475,13 +354,12 @@ namespace ProGen.PLL
         {
             var hashArray = FindGroupedHoles(hash, group);
 
-            // Takes a snapshot before removal for the same reason; the body is rebuilt once
-            // afterwards.
+            // Takes a snapshot before removal for the same reason.
             foreach (var hole in Holes.Where(t => hashArray.Contains(t.Hash)).ToList())
                 Holes.Remove(hole);
-
-            _det.BuildBody();
         }
+
+        private const double SystemStep = 32;
 
         /// <summary>
         /// Найти группы скважин замка
@@ -509,7 +387,8 @@ namespace ProGen.PLL
             if (result.Length == 0)
                 return new string[] { };
 
-            var firstDistance = _det.Lib.GetDist(holeType);
+            // Rows follow the 32 mm system step, the one ReadData's filter keeps holes on.
+            var firstDistance = SystemStep;
 
             var hole = result.OrderByDescending(t => t.X).First();
             // Keeps holes in the row of the rightmost hole (Y within 0.1) whose X offset from it
@@ -536,11 +415,11 @@ namespace ProGen.PLL
             if (result.Length == 0)
                 return new string[] { };
 
-            var secondDistance = _det.Lib.GetDist("-H");
+            var secondDistance = SystemStep;
 
             hole = result.OrderByDescending(t => t.X).First();
             // The last pass keeps holes spaced from the rightmost one by whole multiples of the
-            // "-H" distance.
+            // system step.
             result = result.Where(t => Math.Abs((t.X - hole.X) % secondDistance) < 0.1).ToArray();
 
             return result.Select(t => t.Hash).Distinct().ToArray();
@@ -555,8 +434,6 @@ namespace ProGen.PLL
             // filtered.
             foreach (var groove in GrooveList.Where(g => g.Selected).ToList())
                 GrooveList.Remove(groove);
-
-            _det.BuildBody();
         }
 
         /// <summary>
@@ -576,14 +453,6 @@ namespace ProGen.PLL
             foreach (var groove in GrooveList.Where(g => g.Selected).ToList())
             {
                 groove.Restore();
-            }
-
-            // ClearHoles runs once for every selected hole, and not at all when no hole is
-            // selected.
-            foreach (var hole in Holes)
-            {
-                if (hole.Selected)
-                    _det.ClearHoles();
             }
         }
 
@@ -747,49 +616,6 @@ namespace ProGen.PLL
         }
 
         /// <summary>
-        /// Парсинг данных Grove с узкой стороны
-        /// </summary>
-        private void EdgeFigured(XElement el)
-        {
-            // Without a Groove child, nothing is added.
-            var el0 = el?.Element("Groove");
-            if (el0 == null) return;
-
-            var beg = el0.Attribute("begPoint").Value.ToPoint2D();
-            var end = el0.Attribute("endPoint").Value.ToPoint2D();
-            var der = beg.CombineWith(end);
-            var width = el0.Attribute("width").Value.ToType<double>();
-            var depth = el0.Attribute("depth").Value.ToType<double>();
-            var peak = el0.Attribute("Peak").Value.ToBool();
-
-            // Each turn is computed from the raw attribute points, not from the shifted beg. When
-            // both the Len0 and the Wid0 checks hold, both shifts apply and the π turn from the
-            // second check wins.
-            if (Contour.ClosetSegment(beg.ToOrtho(Math.Round(Len0)))?.P1.Y != 0)
-            {
-
-                if ((int) Math.Round(beg.X) == (int) Math.Round(Len0))
-                {
-                    beg.X -= Thk;
-                    end.X -= Thk;
-                    der = ProgenMath.TurnPoints(el0.Attribute("begPoint").Value.ToPoint2D() - el0.Attribute("endPoint").Value.ToPoint2D(), -Math.PI / 2);
-                }
-
-                if ((int) Math.Round(beg.Y) == (int) Math.Round(Wid0))
-                {
-                    beg.Y -= Thk;
-                    end.Y -= Thk;
-                    der = ProgenMath.TurnPoints(el0.Attribute("begPoint").Value.ToPoint2D() - el0.Attribute("endPoint").Value.ToPoint2D(), Math.PI);
-                }
-            }
-            else
-                der = ProgenMath.TurnPoints(el0.Attribute("begPoint").Value.ToPoint2D() - el0.Attribute("endPoint").Value.ToPoint2D(), -Math.PI / 2);
-
-            GrooveList.Add(new Groove(beg, end, width, depth, peak, der, 3));
-
-        }
-
-        /// <summary>
         /// Автоматическое переворачивание паза
         /// </summary>
         private void AutoFlip()
@@ -838,221 +664,6 @@ namespace ProGen.PLL
         {
         }
 
-        /// <summary>
-        /// Поворот нижней грани детали
-        /// </summary>
-        private void EdgeRotate(RotationDir dir)
-        {
-            // Rotation runs only while EdgeShift is zero and no groove has both a nonzero Step and
-            // a nonzero Additional.
-            if (EdgeShift.X != 0.0 || EdgeShift.Y != 0.0) return;
-            if (GrooveList.Any(l => l.Step != 0 && l.Additional != 0.0)) return;
-
-            // The angle is truncated to a whole number before rotating.
-            var angle = (int)_det.Angle;
-
-            _det.Spec.EdgeShift = ProgenMath.RotateClockwise(EdgeShift, -angle);
-
-            var list = new List<Groove>();
-
-            // Grooves are rebuilt as copies with rotated begin and end points. Selected is not
-            // copied; every groove is marked selected afterwards.
-            foreach (var groove in GrooveList)
-            {
-                var g = new Groove();
-                g.P1 = groove.P1;
-                g.P2 = groove.P2;
-                g.Width = groove.Width;
-                g.Depth = groove.Depth;
-                g.Peak = groove.Peak;
-                g.Back = groove.Back;
-                g.Step = groove.Step;
-                g.Increment = groove.Increment;
-                g.Multi = groove.Multi;
-                g.Weight = groove.Weight;
-                g.BegPoint = ProgenMath.RotateClockwise(groove.BegPoint, angle);
-                g.EndPoint = ProgenMath.RotateClockwise(groove.EndPoint, angle);
-                g.Additional = groove.Additional;
-
-                list.Add(g);
-            }
-
-            // Clears and refills the same list instance, so holders of GrooveList see the rotated
-            // grooves.
-            ResetGrooves();
-
-            foreach (var groove in list)
-                GrooveList.Add(groove);
-
-            foreach (var groove in GrooveList)
-            {
-                groove.Selected = true;
-            }
-        }
-
-        /// <summary>
-        /// Проверка ограничений при вырезании нового паза
-        /// </summary>
-        private void AlignGrooveToEdges(Groove groove)
-        {
-
-            Edge edge1;
-            Edge edge2;
-
-
-            double delta = 0;
-
-            double fixBegX = 0;
-            double fixBegY = 0;
-
-            double fixEndX = 0;
-            double fixEndY = 0;
-
-            // Rectangular blocks use edges 0 and 1. Otherwise, edges 1 and 2 apply when the groove
-            // does not start at the first begin point or the contour is angled, and edges 0 and 3
-            // apply in all other cases. Edges needs at least four items here, and GrooveBegPoints
-            // at least one.
-            if (_det.IsRectBlock)
-            {
-                edge1 = _det.Spec.Edges[0];
-                edge2 = _det.Spec.Edges[1];
-
-            }
-            else
-            {
-                if ((groove.BegPoint - GrooveBegPoints[0]).Magnitude() != 0 || Contour.IsAngle)
-                {
-                    edge1 = _det.Spec.Edges[1];
-                    edge2 = _det.Spec.Edges[2];
-
-                }
-                else
-                {
-                    edge1 = _det.Spec.Edges[0];
-                    edge2 = _det.Spec.Edges[3];
-                }
-            }
-
-            // An edge is used only when it is a line and both of its ends lie within 0..Len in X
-            // and 0..Wid in Y.
-            if (edge1.IsLine && !(edge1.P1.X < 0 || edge1.P2.X < 0 || edge1.P1.Y < 0 || edge1.P2.Y < 0 || edge1.P1.X > _det.Spec.Len || edge1.P2.X > _det.Spec.Len || edge1.P1.Y > _det.Spec.Wid || edge1.P2.Y > _det.Spec.Wid))
-            {
-                // This is an exact double comparison, so 9.0001 does not match.
-                if (edge1.P1.X is 9 or 16 or 25)
-                {
-                    groove.BegPoint.X = edge1.P1.X;
-                    groove.BegPoint.Y = edge1.P1.Y;
-
-                    groove.EndPoint.X = edge1.P2.X;
-
-
-                    if (edge1.P1.Y is 9 or 16 or 25 || _det.IsRectBlock)
-                    {
-                        groove.BegPoint.X = edge1.P1.X;
-                        groove.BegPoint.Y = edge1.P1.Y;
-                        groove.EndPoint.X = edge1.P2.X;
-                        groove.EndPoint.Y = edge1.P2.Y;
-
-                    }
-                    else
-                    {
-                        groove.BegPoint.X = edge1.P1.X;
-                        groove.BegPoint.Y = edge1.P1.Y;
-                        groove.EndPoint.X = edge1.P2.X;
-                        groove.EndPoint.Y = edge1.P2.Y;
-
-                        if (edge1.P2.Y == 9 || edge1.P2.Y == 16 || edge1.P2.Y == 25)
-                            groove.EndPoint.Y = edge1.P2.Y + delta;
-
-                    }
-
-
-
-                }
-                else if (edge1.P1.Y is 9 or 16 or 25)
-                {
-                    groove.BegPoint.X = edge1.P1.X;
-                    groove.BegPoint.Y = edge1.P1.Y;
-                    groove.EndPoint.X = edge1.P2.X;
-
-                    fixEndX += delta;
-
-                    if (edge1.P2.X == 9 || edge1.P2.X == 16 || edge1.P2.X == 25)
-                        groove.EndPoint.X = edge1.P2.X + fixEndX;
-                }
-
-            }
-
-            if (edge2.IsLine && !(edge2.P1.X < 0 || edge2.P2.X < 0 || edge2.P1.Y < 0 || edge2.P2.Y < 0 || edge2.P1.X > _det.Spec.Len || edge2.P2.X > _det.Spec.Len || edge2.P1.Y > _det.Spec.Wid || edge2.P2.Y > _det.Spec.Wid))
-            {
-                if (edge2.P1.X is 9 or 16 or 25)
-                {
-                    groove.EndPoint.X += fixEndX;
-
-                    if(edge2.P1.X==9|| edge2.P1.X == 16 || edge2.P1.X == 25)
-                    {
-                        groove.BegPoint.X = edge1.P1.X + fixBegX;
-                        groove.BegPoint.Y = edge1.P1.Y + fixBegY;
-                    }
-
-                    if (this._det.IsRectBlock)
-                    {
-                        if(fixBegY != 0)
-                        {
-                            groove.BegPoint.X = edge2.P1.X;
-                            groove.BegPoint.Y = edge2.P1.Y;
-                            groove.EndPoint.X = edge2.P2.X;
-                            groove.EndPoint.Y = edge2.P2.Y;
-                        }
-                        
-                    }
-                    else
-                    {
-                        groove.BegPoint.X = edge2.P1.X;
-                        groove.BegPoint.Y = edge2.P1.Y;
-
-                        groove.EndPoint.X = edge2.P2.X;
-                        groove.EndPoint.Y = edge2.P2.Y;
-
-                        if (edge2.P2.Y == 9 || edge2.P2.Y == 16 || edge2.P2.Y == 25)
-                            groove.EndPoint.Y = edge2.P2.Y + delta;
-
-                        if (edge2.P2.X == 9 || edge2.P2.X == 16 || edge2.P2.X == 25)
-                            groove.EndPoint.X = edge2.P2.X + delta;
-
-                    }
-
-
-
-                }
-                else if (edge2.P1.Y is 9 or 16 or 25)
-                {
-                    groove.BegPoint.X = edge2.P1.X;
-                    groove.BegPoint.Y = edge2.P1.Y;
-                    groove.EndPoint.Y = edge2.P2.Y;
-
-                    
-                    if (edge2.P2.Y == 9 || edge2.P2.Y == 16 || edge2.P2.Y == 25)
-                    {
-                        groove.EndPoint.Y = edge2.P2.Y + fixEndY;
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Проверка ограничений
-        /// </summary>
-        private bool IsGrooveInBounds(Groove t)
-        {
-            // Back must be a multiple of 32. Both X values must lie more than 0.1 inside the
-            // contour's X range, and EndPoint.X must also be above 31.9. With Max.X = 600, an
-            // EndPoint.X of 599.95 fails.
-            return t.Back % 32 == 0 && 
-                   t.BegPoint.X < Contour.Max.X - 0.1 && 
-                   t.BegPoint.X > Contour.Min.X + 0.1 && t.EndPoint.X < Contour.Max.X - 0.1 && t.EndPoint.X > 0 + 32 - 0.1;
-        }
-
         private void ProcessBottomGroove(Groove t)
         {
             
@@ -1063,11 +674,5 @@ namespace ProGen.PLL
            
         }
 
-        private bool IsGrooveInsideMargin(Groove t)
-        {
-            // Works like IsGrooveInBounds without the Back check, but both X values must also
-            // exceed 32.
-            return t.BegPoint.X > 32 && t.EndPoint.X > 32 && t.BegPoint.X < Contour.Max.X - 0.1 && t.BegPoint.X > Contour.Min.X + 0.1 && t.EndPoint.X < Contour.Max.X - 0.1 && t.EndPoint.X > 0 + 32 - 0.1;
-        }
     }
 }

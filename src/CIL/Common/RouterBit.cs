@@ -97,14 +97,14 @@ namespace ProGen.CIL.Common
         }
 
         /// <summary>
-        /// Any Type other than BitType.Positive gets the second label. Feed and RPM are not
+        /// Any Type other than BitType.Right gets the second label. Feed and RPM are not
         /// printed.
         /// </summary>
         public override string ToString()
         {
             return String.Format("code={0} diameter={1} {2}",
                    this.Code, this.Diameter,
-                   this.Type == BitType.Positive ? "чистовая" : "черновая");
+                   this.Type == BitType.Right ? "чистовая" : "черновая");
         }
 
     }

@@ -34,6 +34,8 @@ namespace ProGen.CIL.Contracts
 
         string KeyNoDep { get; }
 
+        bool Selected { get; set; }
+
         void CalcHash();
 
         void SetHash(string hash);

@@ -29,6 +29,8 @@ namespace ProGen.CIL.Contracts
 
         double Scale { get; set; }
 
+        bool WorkMode { get; set; }
+
 
         void Open(string fileName = null);
 

@@ -39,12 +39,7 @@ namespace ProGen.CIL.Contracts
         IList<Edge> Edges { get; set; }
 
 
-        /// <summary>
-        /// Two overloads; only this one also takes an XElement node.
-        /// </summary>
         void ReadData(IDetailSource det, XElement node);
-
-        void ReadData(IDetailSource det);
 
         void Rotate(RotationDir dir);
 

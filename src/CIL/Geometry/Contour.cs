@@ -98,13 +98,13 @@ public class Contour : IContour
     {
         switch (dir)
         {
-            case RotationDir.LeftSample:
-            case RotationDir.RightSample:
+            case RotationDir.Left:
+            case RotationDir.Right:
                 Segments = Segments.Select(x => x.Rotate(dir)).ToList();
                 BlankSegments = BlankSegments.Select(x => x.Rotate(dir)).ToList();
                 break;
             case RotationDir.Turn:
-                // A turn also reverses the list order. Sample rotations keep the order.
+                // A turn also reverses the list order. Left and right rotations keep the order.
                 Segments = Segments.Select(x => x.Rotate(dir)).Reverse().ToList();
                 BlankSegments = BlankSegments.Select(x => x.Rotate(dir)).Reverse().ToList();
                 break;

@@ -7,6 +7,7 @@ using DevExpress.Mvvm.POCO;
 using ProGen.CIL.Common;
 using ProGen.CIL.Contracts;
 using ProGen.CIL.Models;
+using ProGen.PLL.Tools;
 
 namespace ProGen.CIL.Geometry {
 
@@ -92,6 +93,11 @@ public class RouteStep {
 		set => m_ShowEnd = value;
 	}
 	/// <summary>
+	/// The steps this step groups, when it groups others.
+	/// </summary>
+	[Browsable( false )]
+	public GroupRouteStepVM GroupParamsVM { get; set; }
+	/// <summary>
 	/// Resolved once, when the type is first used, so both services must be registered before any
 	/// RouteStep is touched.
 	/// </summary>
@@ -107,6 +113,15 @@ public class RouteStep {
 		RPM = Bit.RPM;
 		BitType = Bit.Type;
 		Main.SelectedDet.RefreshStepList();
+	}
+
+	/// <summary>
+	/// The step leaves the selected panel's step list and its contour's routes.
+	/// </summary>
+	[Command( false )]
+	public void Delete() {
+		Main.SelectedDet.Spec.Contour.Routes.Remove( this );
+		( Main.SelectedDet as Presentation.Details.DetailViewModel )?.RouteStepList.Remove( this );
 	}
 
 	[Command( false )]
@@ -140,7 +155,7 @@ public class RouteStep {
 		ShowEnd = End == null && Beg != null;
 		if ( Beg != null && End != null ) {
 			switch ( RouteKind ) {
-				case RouteKind.BlankContour:
+				case RouteKind.Bit:
 					CalcBlankStep();
 					break;
 				case RouteKind.Saw:

@@ -1,13 +1,14 @@
 using ProGen.CIL.Contracts;
 using ProGen.CIL.Common;
 using System;
+using ProGen.CIL.Models;
 using System.Security.Cryptography;
 
 namespace ProGen.CIL.Geometry
 {
     public partial class Segment : ISegment
     {
-        static IMain _main;
+        static IMain _main = ServiceLocator.IMain;
         SegType _type;
         int _index;
         Point2D _p1;

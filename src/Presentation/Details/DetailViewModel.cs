@@ -3,7 +3,6 @@ namespace ProGen.Presentation.Details
     using System;
     using System.Xml.Linq;
     using System.Collections.Specialized;
-    using BppCore;
     using DevExpress.Mvvm;
     using DevExpress.Mvvm.DataAnnotations;
     using DevExpress.Mvvm.POCO;
@@ -89,7 +88,7 @@ namespace ProGen.Presentation.Details
             // Replaces the IMain given to the constructor with the one the step list holds. In
             // expert mode the collection-change handler is not attached.
             _main = RouteStepList.Main;
-            if (_main.Expert)
+            if (_main.WorkMode)
             {
                 return;
             }
@@ -157,7 +156,7 @@ namespace ProGen.Presentation.Details
             GroupRouteStepVM groupParamsVM;
             // Passes only when every flag in type is also set on the current part's type. A zero
             // type always passes.
-            if ((type & _main.Det.Type) == type)
+            if ((type & _main.SelectedDet.Type) == type)
             {
                 if (ActiveStep == null)
                 {
@@ -215,6 +214,7 @@ namespace ProGen.Presentation.Details
         {
             _main = main;
             Cnc = cnc;
+            RouteStepList = new RouteStepListBase(main, this);
         }
     }
 }

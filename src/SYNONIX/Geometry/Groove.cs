@@ -1,16 +1,20 @@
-using ProGen.SYNONIX.Contracts;
+using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 using ProGen.SYNONIX.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
 using System.Xml.Linq;
-namespace ProGen.SYNONIX.Geometry
+using DevExpress.Mvvm.POCO;
+namespace ProGen.CIL.Geometry
 {
     [Serializable]
     public class Groove
     {
-        private static readonly IMain mainContext;
-        public static readonly Func<XElement, IDetailSource, Groove> FromElement;
+        private static readonly IMain mainContext = ServiceLocator.IMain;
+        public static readonly Func<XElement, IDetailSource, Groove> FromElement = CreateFactory();
         private int index = -1;
         private readonly string id;
         private int phase = -1;
@@ -410,6 +414,24 @@ namespace ProGen.SYNONIX.Geometry
             k = k - Math.PI;
             newContour.Add(Segment.LineSegment(2, 0, startPoint.PolarPoint(Width / 2, k), endPoint.PolarPoint(Width / 2, k)));
             Contour = newContour;
+        }
+        /// <summary>
+        /// Gives back the untrimmed contour.
+        /// </summary>
+        public void Restore()
+        {
+            BuildContour(-1, 0, 0, -1);
+        }
+        /// <summary>
+        /// The constructor is protected: grooves come from this factory, whose POCO subclass
+        /// raises change notifications for Selected.
+        /// </summary>
+        private static Func<XElement, IDetailSource, Groove> CreateFactory()
+        {
+            var elem = Expression.Parameter(typeof(XElement), "elem");
+            var det = Expression.Parameter(typeof(IDetailSource), "det");
+            var ctor = typeof(Groove).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(XElement), typeof(IDetailSource) }, null);
+            return ViewModelSource.Factory(Expression.Lambda<Func<XElement, IDetailSource, Groove>>(Expression.New(ctor, elem, det), elem, det));
         }
         public override string ToString()
         {

@@ -1,7 +1,7 @@
-using ProGen.SYNONIX.Contracts;
+using ProGen.CIL.Contracts;
 using System;
 using System.Linq;
-namespace ProGen.SYNONIX.Geometry
+namespace ProGen.CIL.Geometry
 {
     public class Point2D : IEquatable<Point2D>
     {
@@ -23,6 +23,7 @@ namespace ProGen.SYNONIX.Geometry
         private static readonly IParameter parameter;
         public double X { get; set; }
         public double Y { get; set; }
+        public bool Selected { get; set; }
         /// <summary>
         /// Points within 0.5 count as equal, so equality is not transitive: A~B and B~C do not
         /// imply A~C.

@@ -1,6 +1,7 @@
 using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Ribbon;
+using ProGen.CIL.Contracts;
 using System;
 using System.Windows;
 
@@ -43,6 +44,14 @@ namespace ProGen.UIL.Behaviors
             _window = ((FrameworkElement)sender).Parent as DXRibbonWindow;
             if (_window != null)
                 _window.Closed += Window_Closed;
+        }
+
+        /// <summary>
+        /// Saves the settings through the main view model of the type MainVM names.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            ((IMain)Bootstrapper.GetInstance(MainVM)).Par.Save();
         }
     }
 }

@@ -2,6 +2,7 @@ using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.PropertyGrid;
 using ProGen.CIL.Contracts;
 using ProGen.CIL.Geometry;
+using ProGen.CIL.Models;
 using System;
 using System.ComponentModel;
 
@@ -9,8 +10,9 @@ namespace ProGen.UIL.Behaviors
 {
     public class SelectedRouteBehavior : Behavior<PropertyGridControl>
     {
-        private readonly DependencyPropertyDescriptor _propertyDescriptor;
-        private readonly IMain _main;
+        private readonly DependencyPropertyDescriptor _propertyDescriptor =
+            DependencyPropertyDescriptor.FromProperty(PropertyGridControl.SelectedPropertyValueProperty, typeof(PropertyGridControl));
+        private readonly IMain _main = ServiceLocator.IMain;
 
         private PropertyGridControl AssociatedGrid => AssociatedObject;
 

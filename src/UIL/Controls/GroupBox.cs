@@ -1,5 +1,7 @@
 using DevExpress.Xpf.LayoutControl;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
+using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -11,7 +13,7 @@ namespace ProGen.UIL.Controls
         /// <summary>
         /// Static, so shared by every GroupBox instance.
         /// </summary>
-        private static IMain _main;
+        private static IMain _main = ServiceLocator.IMain;
         private static FlowControl _parent;
         private static GroupBox _maxBox;
 
@@ -22,6 +24,21 @@ namespace ProGen.UIL.Controls
             MouseEnter += GroupBox_MouseEnter;
             MouseLeave += GroupBox_MouseLeave;
             MouseLeftButtonDown += GroupBox_MouseLeftButtonDown;
+        }
+
+        /// <summary>
+        /// A maximized box makes its panel the selected one and returns the box maximized before
+        /// it to normal.
+        /// </summary>
+        private void GroupBox_StateChanged(object sender, EventArgs e)
+        {
+            if (State != GroupBoxState.Maximized) return;
+
+            _parent = Parent as FlowControl;
+            if (_maxBox != null && _maxBox != this)
+                _maxBox.State = GroupBoxState.Normal;
+            _maxBox = this;
+            _main.SelectedDet = DataContext as IDetailSource;
         }
 
         /// <summary>

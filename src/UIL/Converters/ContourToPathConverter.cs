@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 using ProGen.CIL.Geometry;
 
 namespace ProGen.UIL.Converters
@@ -15,7 +16,7 @@ namespace ProGen.UIL.Converters
     /// </summary>
     public class ContourToPathConverter : ConverterBase
     {
-        private static readonly IMain _main;
+        private static readonly IMain _main = ServiceLocator.IMain;
 
         public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {

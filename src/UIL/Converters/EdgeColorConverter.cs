@@ -4,12 +4,13 @@ using System.Linq;
 using System.Windows.Media;
 using ProGen.CIL.Common;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 
 namespace ProGen.UIL.Converters
 {
     public class EdgeColorConverter : ConverterBase
     {
-        private static readonly IMain _main;
+        private static readonly IMain _main = ServiceLocator.IMain;
 
         public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {

@@ -2,12 +2,13 @@ using System;
 using System.Globalization;
 using System.Windows;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 
 namespace ProGen.UIL.Converters
 {
     public class SegmentPointYConverter : ConverterBase
     {
-        private static readonly IMain _main;
+        private static readonly IMain _main = ServiceLocator.IMain;
 
         public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using ProGen.CIL.Contracts;
+using ProGen.CIL.Models;
 
 namespace ProGen.UIL.Converters
 {
@@ -12,7 +13,7 @@ namespace ProGen.UIL.Converters
     /// </summary>
     public class SegmentToPathConverter : ConverterBase
     {
-        private static readonly IMain _main;
+        private static readonly IMain _main = ServiceLocator.IMain;
 
         public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {
