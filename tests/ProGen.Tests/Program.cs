@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using ProGen.CIL.Contracts;
@@ -23,6 +25,17 @@ namespace ProGen.Tests
 
         internal static IParameter Par => Container.GetInstance<IParameter>();
 
+        /// <summary>
+        /// Opens a file of the test data, as the key O or the recent-files list does, and gives the
+        /// first panel, which is the selected one.
+        /// </summary>
+        internal static Presentation.Details.DetailViewModel Open(string file)
+        {
+            Notifier.Messages.Clear();
+            Main.Open(Path.Combine("Data", file));
+            return (Presentation.Details.DetailViewModel)Main.Dets.FirstOrDefault();
+        }
+
         private static Container Build()
         {
             var container = new Container();
@@ -40,7 +53,11 @@ namespace ProGen.Tests
             container.Register(typeof(EditFileNameRulesVM), ViewModelSource.GetPOCOType(typeof(EditFileNameRulesVM)));
             container.RegisterSingleton(typeof(HoleReplacementRulesVM), ViewModelSource.GetPOCOType(typeof(HoleReplacementRulesVM)));
             Bootstrapper.SetResolver(container.GetInstance);
-            container.GetInstance<IParameter>().Load();
+            // The start as MainVM.Loaded runs it: the settings are loaded, and the active CNCs set,
+            // whose save is the one skipped after a load.
+            var main = (MainVM)container.GetInstance<IMain>();
+            main.Par.Load();
+            main.SelectedCnc = main.Par.ActiveCnc.Cast<object>().ToList();
             return container;
         }
     }
@@ -56,7 +73,7 @@ namespace ProGen.Tests
 
         public void Warning(string caption, string message, params object[] data) => Messages.Add(("Warning", caption, message));
 
-        public void Error(string caption, string message, params object[] data) => Messages.Add(("Error", caption, message));
+        public void Error(string caption, string message, params object[] data) => Messages.Add(("Error", caption, data?.Length > 0 ? string.Format(message, data) : message));
 
         public MessageResult Question(string caption, string message, params object[] data)
         {

@@ -67,8 +67,9 @@ public class Contour : IContour
 
         var align = new SegmentPathBuilder(Segments, this.spec);
         var alignSegments = align.BuildPath(true);
-        // выровненные сегменты не замкнулись
-        if (alignSegments.Count < Segments.Count)
+        // выровненные сегменты не замкнулись: a segment is missing, or a joint, the closing one
+        // included, leaves a gap wider than Near allows
+        if (alignSegments.Count < Segments.Count || align.distances.Any(d => d >= 0.75))
         {
             return true;
         }
@@ -1019,6 +1020,8 @@ public class Contour : IContour
         Point2D X = new(seg1.P2);
         Point2D cnt = cp1.MidPoint(cp2);
         var newSeg = Segment.ArcSegment(seg1.Index, this.par.InnerCornerRounding * RightAngle, cp1, cp2, cnt, X);
+        // The blank is computed from every segment's edge, the rounding's too.
+        newSeg.Edge = seg1.Edge;
         seg1.P2 = new Point2D(newSeg.P1);
         seg2.P1 = new Point2D(newSeg.P2);
         this.Segments.Insert(index + 1, newSeg);

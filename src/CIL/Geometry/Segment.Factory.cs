@@ -12,11 +12,16 @@ namespace ProGen.CIL.Geometry
         }
 
         /// <summary>
-        /// An arc with a known turning direction: 1 counterclockwise, -1 clockwise.
+        /// An arc with a known turning direction: 1 counterclockwise, -1 clockwise. P3 is the middle
+        /// of its sweep, which the path builder and the zeroing of the blank read.
         /// </summary>
         public static Segment ArcSegment(int index, double per, Point2D p1, Point2D p2, Point2D c, int rotDir)
         {
-            return new Segment { Type = SegType.Arc, Index = index, Per = per, P1 = p1, P2 = p2, C = c, R = c.Dist(p1), RotDir = rotDir };
+            var r = c.Dist(p1);
+            var sweep = rotDir > 0 ? c.Dir(p2) - c.Dir(p1) : c.Dir(p1) - c.Dir(p2);
+            if (sweep <= 0) sweep += 2 * Math.PI;
+            var p3 = c.PolarPoint(r, c.Dir(p1) + rotDir * sweep / 2);
+            return new Segment { Type = SegType.Arc, Index = index, Per = per, P1 = p1, P2 = p2, C = c, R = r, RotDir = rotDir, P3 = p3 };
         }
 
         /// <summary>
