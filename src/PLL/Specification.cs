@@ -230,7 +230,9 @@ namespace ProGen.PLL
             EdgeShift = node.Element("EdgeShift").Value.ToPoint2D();
             GrooveBegMove = node.Element("GrooveBeg").Value.ToType<double>();
             GrooveEndMove = node.Element("GrooveEnd").Value.ToType<double>();
-            Edges = node.Elements("Edge").Select(x => new Edge(x.Attribute("Side").Value.ToType<int>(), x.Attribute("Len").Value.ToType<double>()) { Mat = new EdgeMat(x) }).ToList();
+            Edges = node.Elements("Edge")
+                .Select(x => new Edge(x.Attribute("Side").Value.ToType<int>(), x.Attribute("Len").Value.ToType<double>()) { Mat = new EdgeMat(x) })
+                .ToList();
 
             Contour = new Contour(_par);
             det.HasError = Contour.Recover(node.Element("Contour"), this);

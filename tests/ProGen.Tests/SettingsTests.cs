@@ -75,11 +75,14 @@ namespace ProGen.Tests
         }
 
         [Fact]
-        public void SettingsThatExcludeEachOtherStayApart()
+        public void SettingsFollowTheirRules()
         {
             var par = Program.Par;
             try
             {
+                par.AutoRoute = true;
+                Assert.True(par.EdgeOffset);
+
                 par.GrooveOnTopEdge = true;
                 par.GrooveOnBottomEdge = true;
                 Assert.False(par.GrooveOnTopEdge);
@@ -103,7 +106,7 @@ namespace ProGen.Tests
             }
             finally
             {
-                par.GrooveOnTopEdge = par.FelderGroove = false;
+                par.AutoRoute = par.EdgeOffset = par.GrooveOnTopEdge = par.FelderGroove = false;
                 par.GrooveType = 0;
                 par.SawBlade = null;
             }
