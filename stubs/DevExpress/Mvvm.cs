@@ -55,7 +55,6 @@ namespace DevExpress.Mvvm
         object Id { get; set; }
         object Title { get; set; }
         bool DestroyOnClose { get; set; }
-        object Content { get; }
         void Show();
         void Close(bool force = true);
     }

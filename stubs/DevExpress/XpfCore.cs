@@ -10,8 +10,6 @@ namespace DevExpress.Xpf.Core
     {
         public static bool UseLegacyDefaultTheme { get; set; }
 
-        public static string ApplicationThemeName { get; set; }
-
         public static void UpdateApplicationThemeName()
         {
         }
@@ -43,11 +41,7 @@ namespace DevExpress.Xpf.Core.Serialization
 
         public static void SetSerializationID(DependencyObject element, string value) => element.SetValue(SerializationIDProperty, value);
 
-        public static string GetSerializationID(DependencyObject element) => (string)element.GetValue(SerializationIDProperty);
-
         public static void SetStoreLayoutMode(DependencyObject element, StoreLayoutMode value) => element.SetValue(StoreLayoutModeProperty, value);
-
-        public static StoreLayoutMode GetStoreLayoutMode(DependencyObject element) => (StoreLayoutMode)element.GetValue(StoreLayoutModeProperty);
     }
 }
 

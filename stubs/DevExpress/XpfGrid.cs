@@ -59,8 +59,6 @@ namespace DevExpress.Xpf.Grid
 
     public class ItemsSourceChangedEventArgs : EventArgs
     {
-        public object OldItemsSource { get; set; }
-        public object NewItemsSource { get; set; }
     }
 
     public static class DataControlSerializationOptions
@@ -137,7 +135,7 @@ namespace DevExpress.Xpf.Grid
         protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue)
         {
             base.OnItemsSourceChanged(oldValue, newValue);
-            ItemsSourceChanged?.Invoke(this, new ItemsSourceChangedEventArgs { OldItemsSource = oldValue, NewItemsSource = newValue });
+            ItemsSourceChanged?.Invoke(this, new ItemsSourceChangedEventArgs());
         }
 
         public void SaveLayoutToXml(string path)
