@@ -143,6 +143,12 @@ namespace ProGen.Tests
             Assert.Equal("R12", step.Bit.Code);
             AssertAt(0.4, 2, step.Trace[0].P1);
             AssertAt(599.6, 2, step.Trace.Last().P2);
+
+            // A bit the router list lacks is reported and its step skipped.
+            det.Add(XElement.Parse("<Route Kind=\"Bit\" Bit=\"X99\" Beg=\"0;0\" End=\"0;0\" />"), DetType.Simple);
+
+            Assert.Single(det.RouteStepList);
+            Assert.Equal(("Error", "Фреза X99 не найдена."), (Program.Notifier.Messages.Last().Kind, Program.Notifier.Messages.Last().Message));
         }
 
         [Fact]

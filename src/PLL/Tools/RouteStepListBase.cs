@@ -86,13 +86,21 @@ namespace ProGen.PLL.Tools
 
         /// <summary>
         /// A step described by a Route element: Kind (Bit or Saw), Bit (a code of the router list),
-        /// Beg and End ("x;y"), Direction (true reverses the trace).
+        /// Beg and End ("x;y"), Direction (true reverses the trace). A bit that the router list
+        /// lacks is reported and the step is skipped.
         /// </summary>
         public void Add(XElement node, DetType type)
         {
+            var code = node.Attribute("Bit")?.Value;
+            var bit = Main.Par.RouterList?.FirstOrDefault(b => b.Code == code);
+            if (bit == null)
+            {
+                ServiceLocator.INotifier.Error("Создание этапа маршрута.", "Фреза {0} не найдена.", code);
+                return;
+            }
             var step = ViewModelSource.Create<RouteStep>();
             step.RouteKind = node.Attribute("Kind")?.Value == nameof(RouteKind.Saw) ? RouteKind.Saw : RouteKind.Bit;
-            step.Bit = Main.Par.RouterList.First(b => b.Code == node.Attribute("Bit")?.Value);
+            step.Bit = bit;
             step.Depth = _det.Spec.Thk + Main.Par.RoutingDepth;
             step.Beg = node.Attribute("Beg").Value.ToPoint2D();
             step.End = node.Attribute("End").Value.ToPoint2D();
