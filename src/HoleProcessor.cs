@@ -347,7 +347,7 @@ internal sealed class ProfileGeometry
 		}
 		if (angle == 4.71238898038469)
 		{
-			return Math.PI / 2.0;
+			return 4.71238898038469;
 		}
 		double num = Math.Atan(SemiAxisY * Math.Tan(angle) / SemiAxisX);
 		if (angle > Math.PI / 2.0 && angle < 4.71238898038469)

@@ -88,7 +88,8 @@ internal sealed class SegmentPathBuilder
 
     /// <summary>
     /// The sweep runs from P1's direction to P2's, adding 2π when P2's direction is smaller.
-    /// Example: 4.712 and 1.571 give 7.854, so the midpoint direction is 6.283.
+    /// Example: 4.712 and 1.571 give 7.854, so the midpoint direction is 6.283. A clockwise arc
+    /// covers the other part of the circle, whose midpoint is opposite.
     /// </summary>
     private Point2D ArcMidPoint(ISegment seg)
     {
@@ -97,6 +98,8 @@ internal sealed class SegmentPathBuilder
         if (num2 < num1)
             num2 += 6.283185307179586;
         double ang = num1 + (num2 - num1) / 2.0;
+        if (seg.RotDir < 0)
+            ang += Math.PI;
         return seg.C.PolarPoint(seg.R, ang);
     }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ProGen.CIL.Contracts;
@@ -24,7 +26,8 @@ namespace ProGen.Tests
             Assert.Equal((600d, 400d, 16d), (det.Spec.Len, det.Spec.Wid, det.Spec.Thk));
             Assert.Equal(4, det.Spec.Contour.Segments.Count);
             AssertClosed(det.Spec.Contour.Segments);
-            // Sides 1 and 3 carry a 2 mm edge, sides 2 and 4 a 0.4 mm one.
+            // Sides 1 and 3 carry a 2 mm edge, sides 2 and 4 a 0.4 mm one, side 4 under BasicMat.
+            Assert.Equal(new[] { "2mm", "0.40mm", "2mm", "0.40mm" }, det.Spec.Edges.Select(e => e.Mat.Name));
             AssertClosed(det.Spec.Contour.BlankSegments);
             Assert.Equal((0.4, 2, 599.6, 398), Bounds(det.Spec.Contour.BlankSegments));
         }
@@ -42,6 +45,10 @@ namespace ProGen.Tests
                 Assert.Equal(599.2, spec.Len0, 3);
                 Assert.Equal(396, spec.Wid0, 3);
                 AssertAt(0.4, 2, spec.EdgeShift);
+
+                // The arch's flat arcs come from circles that reach far past the panel.
+                Program.Open("shapes.xml");
+                Assert.Equal((400d, 200d), (Program.Main.Dets[1].Spec.Len0, Program.Main.Dets[1].Spec.Wid0));
             }
             finally
             {
@@ -75,6 +82,13 @@ namespace ProGen.Tests
                 var rounding = Assert.Single(corner, s => s.Type == SegType.Arc);
                 Assert.Equal(5, rounding.R, 2);
                 AssertClosed(corner);
+
+                // The round end's edge is thicker, so the blank's lines miss its arc and keep
+                // their ends.
+                var round = dets[4].Spec.Contour.BlankSegments;
+                Assert.Equal(SegType.Arc, round[2].Type);
+                AssertAt(300, 0.4, round[1].P2);
+                AssertAt(300, 199.6, round[3].P1);
             }
             finally
             {
@@ -87,13 +101,24 @@ namespace ProGen.Tests
         {
             Program.Open("shapes.xml");
 
-            Assert.Equal(new[] { false, false, false, true }, Program.Main.Dets.Select(d => d.HasError));
+            Assert.Equal(new[] { false, false, false, true, false }, Program.Main.Dets.Select(d => d.HasError));
         }
 
         [Fact]
         public void GroovesGetTheirLabelsAndOffsets()
         {
-            var grooves = Program.Open("rect.xml").Spec.GrooveList;
+            // The program runs with a decimal comma (App.ConfigureContainer); the file has a dot.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("pl-PL") { NumberFormat = { NumberDecimalSeparator = "," } };
+            IList<Groove> grooves;
+            try
+            {
+                grooves = Program.Open("rect.xml").Spec.GrooveList;
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var back = grooves[0];
             Assert.Equal(("4x8.1", "4x8: Back", 4d, 8d), (back.Label, back.Description, back.Width, back.MinOffset));

@@ -44,6 +44,19 @@ namespace ProGen.Tests
         }
 
         [Fact]
+        public void OffsetArcKeepsItsSweepWhenTheDirectionTurns()
+        {
+            Program.Open("shapes.xml");
+            var step = Step(Program.Par.RouterList[0], new Point2D(150, 298), new Point2D(2, 150));
+
+            step.Direction = true;
+
+            var (arc, offset) = (Assert.Single(step.Trace), Assert.Single(step.AxialTrace));
+            Assert.NotEqual(arc.R, offset.R);
+            Assert.Equal(arc.Per / arc.R, offset.Per / offset.R, 6);
+        }
+
+        [Fact]
         public void LeftHandBitWalksTheReversedContour()
         {
             Program.Open("rect.xml");

@@ -11,7 +11,7 @@ namespace ProGen.CIL.Common
         Typ1 = 1,
         [Display(Name = "Сквозное", Description = "сверло для сквозных отверстий", Order = 2)]
         Typ2 = 2,
-        [Display(Name = "Чашечное", Description = "сверло для чашечных отверстий", Order = 2)]
+        [Display(Name = "Чашечное", Description = "сверло для чашечных отверстий", Order = 3)]
         Typ3 = 3,
     }
 }

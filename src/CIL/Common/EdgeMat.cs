@@ -79,9 +79,8 @@ namespace ProGen.CIL.Common
                     Name += el.Element("Color").Element("RGB").Element("Name").Value + " ";
                 }
                 Thick = double.Parse(el.Element("Thickness").Value, System.Globalization.CultureInfo.InvariantCulture);
-                // The "0" format rounds to a whole number, so a Thick of 0.4 shows as "0mm" while
-                // Thick keeps 0.4.
-                Name += string.Format("{0:0}mm", Thick);
+                // As in the branch above, only a trailing ".00" is removed: "0.40" shows as "0.40mm".
+                Name += el.Element("Thickness").Value.Replace(".00", string.Empty) + "mm";
                 if (Name == "плавная форма")
                 {
                     Name = "без кромки";

@@ -524,14 +524,14 @@ public class Contour : IContour
         {
             var angSt = sx.C.Dir(sx.P1);
             var angEnd = sx.C.Dir(sx.P2);
-            // Arcs are taken as counter-clockwise here. Start 350° and end 10° become 350° to
-            // 370°, with the midpoint at 0°.
+            // The counter-clockwise sweep: start 350° and end 10° become 350° to 370°, with the
+            // midpoint at 0°. A clockwise arc covers the other part, whose midpoint is opposite.
             if (angEnd < angSt)
             {
                 angEnd += Math.PI * 2;
             }
 
-            sx.P3 = sx.C.PolarPoint(sx.R, angSt + ((angEnd - angSt) / 2));
+            sx.P3 = sx.C.PolarPoint(sx.R, angSt + ((angEnd - angSt) / 2) + (sx.RotDir < 0 ? Math.PI : 0));
         }
         return false;
     }
@@ -756,6 +756,12 @@ public class Contour : IContour
         ac += ac3;
         var p3 = new Point2D(rx * Math.Cos(ac), rx * Math.Sin(ac));
         var xx = Math.Sqrt((r * r) - (p3.Y * p3.Y));
+        // A line that misses the circle has no crossing, and the old end is left as it was.
+        if (double.IsNaN(xx))
+        {
+            return false;
+        }
+
         double px;
         if (xx > 0)
         {
@@ -765,7 +771,8 @@ public class Contour : IContour
         }
         else
         {
-            px = c.X;
+            // A tangent touches at the top of the turned circle.
+            px = 0;
         }
 
         ac = Math.Atan2(p3.Y, px) - ac3;
@@ -901,7 +908,17 @@ public class Contour : IContour
 
             var tAngle = segment.Angle(segment.P1) * 180 / Math.PI;
             var sAngle = segment.Angle(segment.P2) * 180 / Math.PI;
-            if (tAngle <= 180 && sAngle >= 180)
+            // The span runs counter-clockwise from tAngle to sAngle: a clockwise arc covers the
+            // span from its end to its start, and a span that passes 0° runs on past 360°.
+            if (segment.RotDir < 0)
+            {
+                (tAngle, sAngle) = (sAngle, tAngle);
+            }
+            if (sAngle < tAngle)
+            {
+                sAngle += 360;
+            }
+            if ((tAngle <= 180 && sAngle >= 180) || sAngle >= 540)
             {
                 var point = segment.C.PolarPoint(segment.R, Math.PI);
                 if (point.X < LowX)
@@ -910,7 +927,7 @@ public class Contour : IContour
                 }
             }
 
-            if (tAngle <= 270 && sAngle >= 270)
+            if ((tAngle <= 270 && sAngle >= 270) || sAngle >= 630)
             {
                 var point = segment.C.PolarPoint(segment.R, Math.PI * 1.5);
                 if (point.Y < LowY)
@@ -919,7 +936,7 @@ public class Contour : IContour
                 }
             }
 
-            if (tAngle <= 360 && sAngle >= 0)
+            if (tAngle <= 360 && sAngle >= 360)
             {
                 var point = segment.C.PolarPoint(segment.R, 0);
                 if (point.X > UpX)
@@ -928,7 +945,7 @@ public class Contour : IContour
                 }
             }
 
-            if (tAngle <= 90 && sAngle >= 90)
+            if ((tAngle <= 90 && sAngle >= 90) || sAngle >= 450)
             {
                 var point = segment.C.PolarPoint(segment.R, Math.PI / 2);
                 if (point.Y > UpY)

@@ -222,7 +222,7 @@ public class RouteStep {
 						p21 = item.C.PolarPoint( r, item.C.Dir( item.P2 ) );
 						if ( i > 0 )
 							segments.Add( Segment.LineSegment( 0, 0, segments[ segments.Count - 1 ].P2, p11 ) );
-						segments.Add( Segment.ArcSegment( 0, item.Per * ( item.R + item.RotDir * dist ) / item.R, p11, p21,
+						segments.Add( Segment.ArcSegment( 0, item.Per * ( item.R + k * item.RotDir * dist ) / item.R, p11, p21,
 							item.C, item.RotDir ) );
 						break;
 					default:
@@ -400,6 +400,7 @@ public class RouteStep {
 	/// </summary>
 	public RouteStep Rotate( RotationDir dir ) {
 		var route = ViewModelSource.Create<RouteStep>();
+		route.RouteKind = RouteKind;
 		route.Bit = Bit;
 		route.Depth = Depth;
 		route.Feed = Feed;

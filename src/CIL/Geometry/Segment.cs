@@ -154,6 +154,8 @@ namespace ProGen.CIL.Geometry
                 double e = -(c * seg.P1.X + d * seg.P1.Y); // уравнение прямой в нормальном виде
                 double pr1 = c * P1.X + d * P1.Y + e;
                 double pr2 = c * P2.X + d * P2.Y + e;
+                // Parallel lines keep the same offset along this segment and never cross.
+                if (pr1 == pr2) return null;
                 // t is 0 at P1 and 1 at P2, and seg counts as an infinite line. Example: P1(0,0),
                 // P2(10,0) and seg (4,-1)-(4,1) give e=8, pr1=8, pr2=-12, t=0.4, point (4,0).
                 double t = pr1 / (pr1 - pr2);

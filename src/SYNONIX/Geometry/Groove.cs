@@ -3,6 +3,7 @@ using ProGen.CIL.Models;
 using ProGen.SYNONIX.Resources;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -44,12 +45,12 @@ namespace ProGen.CIL.Geometry
             // grooves get the ".2" suffix.
             if (Dir == "right") { Side = true; }
             if (elem.Element("dir")?.Value == "left") { Side = false; }
-            double x = Math.Round(Convert.ToDouble(elem.Element("contour-position")?.Element("x")?.Value), 1);
-            double y = Math.Round(Convert.ToDouble(elem.Element("contour-position")?.Element("y")?.Value), 1);
+            double x = Math.Round(Convert.ToDouble(elem.Element("contour-position")?.Element("x")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture), 1);
+            double y = Math.Round(Convert.ToDouble(elem.Element("contour-position")?.Element("y")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture), 1);
             startPoint = new Point2D(x, y);
-            Len = Convert.ToDouble(elem.Element("length")?.Value);
-            x = Math.Round(Convert.ToDouble(elem.Element("dimension")?.Element("x")?.Value), 1);
-            y = Math.Round(Convert.ToDouble(elem.Element("dimension")?.Element("y")?.Value), 1);
+            Len = Convert.ToDouble(elem.Element("length")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+            x = Math.Round(Convert.ToDouble(elem.Element("dimension")?.Element("x")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture), 1);
+            y = Math.Round(Convert.ToDouble(elem.Element("dimension")?.Element("y")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture), 1);
             endPoint = new Point2D(startPoint.X + x * det.Spec.Len, startPoint.Y + y * det.Spec.Wid);
             // Clamping applies only when a component is ±1 within 0.01, so a full-length groove
             // stays inside 0..Len and 0..Wid. Other multipliers are left unclamped.
@@ -74,11 +75,11 @@ namespace ProGen.CIL.Geometry
             for (i = 1; i < SegCnt; i++)
             {
                 XElement SegElemPrev = elem.Elements(EmbeddedStrings.LookupString(1733612550)).Elements("segment").ElementAt(i - 1);
-                double xp = Convert.ToDouble(SegElemPrev.Element("x")?.Value);
-                double yp = Convert.ToDouble(SegElemPrev.Element("y")?.Value);
+                double xp = Convert.ToDouble(SegElemPrev.Element("x")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+                double yp = Convert.ToDouble(SegElemPrev.Element("y")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                 XElement SegElemCurr = elem.Elements(EmbeddedStrings.LookupString(1733612550)).Elements("segment").ElementAt(i);
-                double xc = Convert.ToDouble(SegElemCurr.Element("x")?.Value);
-                double yc = Convert.ToDouble(SegElemCurr.Element("y")?.Value);
+                double xc = Convert.ToDouble(SegElemCurr.Element("x")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+                double yc = Convert.ToDouble(SegElemCurr.Element("y")?.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                 Segments.Add(Segment.LineSegment(i-1,0, new Point2D(xp, yp), new Point2D(xc, yc)));
                 if(yp<MinOffset) { MinOffset = yp; }
                 if (yc < MinOffset) { MinOffset = yc; }

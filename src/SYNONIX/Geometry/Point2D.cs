@@ -84,7 +84,7 @@ namespace ProGen.CIL.Geometry
                 else
                 {
                     pp = new Point2D(X, PolarPoint(dpp, dp - dd).Y);
-                    pp2 = PolarPoint(Dist(pp), dd - dp);
+                    pp2 = PolarPoint(Dist(pp), Dir(pp) + dd);
                 }
                 if ((pp2.Dist(seg.P1) + pp2.Dist(seg.P2)) <= seg.P1.Dist(seg.P2) + 0.2f)
                 {
