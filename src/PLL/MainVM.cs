@@ -143,10 +143,12 @@ public class MainVM : IMain
                     Dets.Remove(SelectedDet);
                     // Keeps the same position so the next panel takes the removed one's place. If
                     // the last panel was removed, it steps back: with 5 panels and _index 4, the
-                    // count becomes 4 and _index becomes 3.
+                    // count becomes 4 and _index becomes 3. With no panel left nothing is selected.
                     _index = temp < Dets.Count - 1 ? temp : Dets.Count - 1;
                     if (Dets.Any())
                         SelectedDet = Dets[_index];
+                    else
+                        SelectedDet = null;
                 }
                 break;
             case Key.End:
@@ -236,8 +238,12 @@ public class MainVM : IMain
     void NextPanel()
     {
         if (!Dets.Any() || _index >= Dets.Count - 1) return;
-        SelectedDet.Spec.GrooveList.ForEach(t => t.Selected = false);
-        SelectedDet.Spec.GrooveSelection = new List<object>();
+        // With no panel selected (_index -1) the first one is taken.
+        if (SelectedDet != null)
+        {
+            SelectedDet.Spec.GrooveList.ForEach(t => t.Selected = false);
+            SelectedDet.Spec.GrooveSelection = new List<object>();
+        }
         IsVisible = false;
         SelectedDet = Dets[++_index];
         IsVisible = true;

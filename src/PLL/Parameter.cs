@@ -578,20 +578,25 @@ namespace ProGen.PLL
 
         /// <summary>
         /// Keeps the FELDER and KDT groove flags from both staying on. The other flag is cleared
-        /// whatever value this one took, including false.
+        /// when this one is switched on; clearing this flag leaves the other alone.
         /// </summary>
         protected void OnFelderGrooveChanged()
         {
-            KdtGroove = false;
+            if (FelderGroove)
+            {
+                KdtGroove = false;
+            }
         }
 
         /// <summary>
-        /// Counterpart of OnFelderGrooveChanged; FelderGroove is cleared on every change of
-        /// KdtGroove, not only when it becomes true.
+        /// Counterpart of OnFelderGrooveChanged: a KDT groove clears the FELDER choice.
         /// </summary>
         protected void OnKdtGrooveChanged()
         {
-            FelderGroove = false;
+            if (KdtGroove)
+            {
+                FelderGroove = false;
+            }
         }
     }
 }

@@ -91,9 +91,9 @@ namespace ProGen.Tests
 
                 par.FelderGroove = true;
                 par.KdtGroove = true;
-                Assert.False(par.FelderGroove);
+                Assert.Equal((false, true), (par.FelderGroove, par.KdtGroove));
                 par.FelderGroove = true;
-                Assert.False(par.KdtGroove);
+                Assert.Equal((true, false), (par.FelderGroove, par.KdtGroove));
 
                 par.RouterBit = par.RouterList[0];
                 par.SawBlade = par.SawBladeList[0];
