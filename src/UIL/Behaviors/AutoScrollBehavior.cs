@@ -15,18 +15,19 @@ namespace ProGen.UIL.Behaviors
         {
             base.OnAttached();
 
-            scrollViewer.SizeChanged += OnAssociatedScrollViewerLayoutUpdated;
+            scrollViewer.LayoutUpdated += OnAssociatedScrollViewerLayoutUpdated;
         }
 
         protected override void OnDetaching()
         {
-            scrollViewer.SizeChanged -= OnAssociatedScrollViewerLayoutUpdated;
+            scrollViewer.LayoutUpdated -= OnAssociatedScrollViewerLayoutUpdated;
 
             base.OnDetaching();
         }
 
         /// <summary>
-        /// Runs on every resize of the viewer, discarding any position the user scrolled to.
+        /// Runs after every layout pass, so new lines as well as a resize take the view to the last
+        /// line, discarding any position the user scrolled to.
         /// </summary>
         private void OnAssociatedScrollViewerLayoutUpdated(object sender, System.EventArgs e)
         {

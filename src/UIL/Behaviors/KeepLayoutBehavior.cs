@@ -69,13 +69,16 @@ namespace ProGen.UIL.Behaviors
 
         /// <summary>
         /// Order matters: the serialization settings and menu items must exist before LoadLayout,
-        /// which restores through them and writes the items' check state.
+        /// which restores through them and writes the items' check state. The grid loads again
+        /// after each unload (a tab switch), and the menu is hooked and its items made only once.
         /// </summary>
         private void OnGridLoaded(object sender, System.EventArgs e)
         {
             SetupGrid();
+            Table.ShowGridMenu -= CustomizeMenu;
             Table.ShowGridMenu += CustomizeMenu;
-            SetupColumnMenu();
+            if (_autoWidth == null)
+                SetupColumnMenu();
 
             LoadLayout();
         }
@@ -152,16 +155,18 @@ namespace ProGen.UIL.Behaviors
         }
 
         /// <summary>
-        /// Replacing the data source reapplies the saved layout.
+        /// Replacing the data source reapplies the saved layout. Before the grid has loaded the
+        /// menu items do not exist yet, and OnGridLoaded applies the layout.
         /// </summary>
         private void GridItemsSourceChanged(object sender, ItemsSourceChangedEventArgs e)
         {
-            LoadLayout();
+            if (_autoWidth != null)
+                LoadLayout();
         }
 
         private void OnAutoWidtnChanged(object sender, ItemClickEventArgs e)
         {
-            Table.AutoWidth = (bool)!_autoWidth.IsChecked;
+            Table.AutoWidth = (bool)_autoWidth.IsChecked;
         }
 
         private void OnTotalSummaryChanged(object sender, ItemClickEventArgs e)

@@ -21,6 +21,8 @@ namespace ProGen.UIL.Services
             if (Trace.trace.Data == null) return;
             // длина пути
             var p = Trace.trace.Data.GetFlattenedPathGeometry(1,ToleranceType.Absolute);
+            // An empty route has no figure to start from.
+            if (p.Figures.Count == 0) return;
             var len = 0d;
             // посчитаем длину пути
             var p0 = p.Figures[0].StartPoint;

@@ -10,6 +10,7 @@ namespace ProGen.UIL.Services
     {
         private static readonly IDialogService? _dialogService;
         private static readonly IDocumentManagerService? _documentService;
+        private static int _lastId;
 
         /// <summary>
         /// Services are fetched once, when the type is first used; registering them later has no
@@ -46,8 +47,8 @@ namespace ProGen.UIL.Services
                 doc.Title = title;
                 // Closing destroys the document, so a later call creates a new one.
                 doc.DestroyOnClose = true;
-                // Id comes from the current document count, not from a counter kept here.
-                doc.Id = _documentService.Documents.Count();
+                // Id comes from a counter kept here: the document count repeats once one is closed.
+                doc.Id = ++_lastId;
             }
 
             doc.Show();
