@@ -341,6 +341,8 @@ internal sealed class ProfileGeometry
 
 	public double ConvertEllipseAngle(double angle)
 	{
+		// A sweep that runs past a full turn is taken within one turn, where the quadrants below hold.
+		angle %= 2.0 * Math.PI;
 		if (angle == Math.PI / 2.0)
 		{
 			return Math.PI / 2.0;

@@ -89,6 +89,11 @@ namespace ProGen.Tests
                 Assert.Equal(SegType.Arc, round[2].Type);
                 AssertAt(300, 0.4, round[1].P2);
                 AssertAt(300, 199.6, round[3].P1);
+
+                // An oval that starts at its left end runs once round in short steps.
+                var oval = dets[5].Spec.Contour.Segments;
+                AssertClosed(oval);
+                Assert.All(oval, s => Assert.True(s.P1.Dist(s.P2) < 60, s.ToString()));
             }
             finally
             {
@@ -101,7 +106,7 @@ namespace ProGen.Tests
         {
             Program.Open("shapes.xml");
 
-            Assert.Equal(new[] { false, false, false, true, false }, Program.Main.Dets.Select(d => d.HasError));
+            Assert.Equal(new[] { false, false, false, true, false, false }, Program.Main.Dets.Select(d => d.HasError));
         }
 
         [Fact]
