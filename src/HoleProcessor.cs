@@ -92,17 +92,17 @@ internal sealed class BlobAttribute : Attribute
 {
 
 	public readonly byte[] Data;
-	public BlobAttribute(byte strongNamePublicKeyValue)
+	public BlobAttribute(byte data)
 	{
 		Data = new byte[]
 		{
-			strongNamePublicKeyValue
+			data
 		};
 	}
 
-	public BlobAttribute(byte[] strongNamePublicKeyValue)
+	public BlobAttribute(byte[] data)
 	{
-		Data = strongNamePublicKeyValue;
+		Data = data;
 	}
 }
 
@@ -206,40 +206,40 @@ internal sealed class ProfileGeometry
 		double x3 = Convert.ToDouble(_xml_element.Element(EmbeddedStrings.LookupString(1733612779)).Element(EmbeddedStrings.LookupString(1733612771)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 		double y3 = Convert.ToDouble(_xml_element.Element(EmbeddedStrings.LookupString(1733612779)).Element(EmbeddedStrings.LookupString(1733612779)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 		ThirdPoint = new Point2D(x3, y3);
-		XElement xElement = _xml_element.Element(EmbeddedStrings.LookupString(1733612530)).Element(EmbeddedStrings.LookupString(1733612889));
-		primaryM11 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612539)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM12 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612481)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM13 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612495)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM14 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612501)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM21 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612451)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM22 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612457)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM23 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612471)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM24 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612477)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM31 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612427)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM32 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612433)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM33 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733612447)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM34 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733611621)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM41 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733611635)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM42 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733611641)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM43 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733611591)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		primaryM44 = Convert.ToDouble(xElement.Element(EmbeddedStrings.LookupString(1733611597)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		XElement xElement2 = _xml_element.Element(EmbeddedStrings.LookupString(1733612530)).Element(EmbeddedStrings.LookupString(1733611611));
-		secondaryM11 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612539)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM12 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612481)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM13 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612495)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM14 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612501)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM21 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612451)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM22 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612457)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM23 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612471)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM24 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612477)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM31 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612427)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM32 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612433)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM33 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733612447)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM34 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611621)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM41 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611635)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM42 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611641)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM43 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611591)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-		secondaryM44 = Convert.ToDouble(xElement2.Element(EmbeddedStrings.LookupString(1733611597)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		XElement primaryMatrix = _xml_element.Element(EmbeddedStrings.LookupString(1733612530)).Element(EmbeddedStrings.LookupString(1733612889));
+		primaryM11 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612539)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM12 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612481)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM13 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612495)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM14 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612501)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM21 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612451)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM22 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612457)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM23 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612471)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM24 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612477)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM31 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612427)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM32 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612433)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM33 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733612447)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM34 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733611621)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM41 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733611635)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM42 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733611641)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM43 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733611591)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		primaryM44 = Convert.ToDouble(primaryMatrix.Element(EmbeddedStrings.LookupString(1733611597)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		XElement secondaryMatrix = _xml_element.Element(EmbeddedStrings.LookupString(1733612530)).Element(EmbeddedStrings.LookupString(1733611611));
+		secondaryM11 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612539)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM12 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612481)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM13 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612495)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM14 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612501)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM21 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612451)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM22 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612457)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM23 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612471)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM24 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612477)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM31 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612427)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM32 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612433)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM33 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733612447)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM34 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733611621)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM41 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733611635)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM42 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733611641)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM43 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733611591)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+		secondaryM44 = Convert.ToDouble(secondaryMatrix.Element(EmbeddedStrings.LookupString(1733611597)).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 	}
 	
 	private static readonly IParameter parameters = ProGen.CIL.Models.ServiceLocator.IMain.Par;
@@ -268,20 +268,20 @@ internal sealed class ProfileGeometry
 
 	public Point2D PointOnEllipse(double angle)
 	{
-		double num2;
-		double num;
+		double x;
+		double y;
 		if (Math.Abs(SemiAxisX - SemiAxisY) < 0.01)
 		{
-			num2 = SemiAxisX * Math.Cos(angle);
-			num = SemiAxisY * Math.Sin(angle);
+			x = SemiAxisX * Math.Cos(angle);
+			y = SemiAxisY * Math.Sin(angle);
 		}
 		else
 		{
-			double num3 = SemiAxisX * SemiAxisY / Math.Sqrt(Math.Pow(SemiAxisX * Math.Sin(angle), 2.0) + Math.Pow(SemiAxisY * Math.Cos(angle), 2.0));
-			num2 = num3 * Math.Cos(angle);
-			num = num3 * Math.Sin(angle);
+			double radius = SemiAxisX * SemiAxisY / Math.Sqrt(Math.Pow(SemiAxisX * Math.Sin(angle), 2.0) + Math.Pow(SemiAxisY * Math.Cos(angle), 2.0));
+			x = radius * Math.Cos(angle);
+			y = radius * Math.Sin(angle);
 		}
-		return new Point2D(num2, num);
+		return new Point2D(x, y);
 	}
 
 	public Point2D MidPoint(Point2D first, Point2D second)
@@ -291,52 +291,52 @@ internal sealed class ProfileGeometry
 
 	public Point2D IntersectLines(Point2D firstPoint, double firstAngle, Point2D secondPoint, double secondAngle)
 	{
-		double num = Math.Tan(firstAngle);
-		double num2 = Math.Tan(secondAngle);
-		double num3 = firstPoint.Y - num * firstPoint.X;
-		if (num == num2)
+		double firstSlope = Math.Tan(firstAngle);
+		double secondSlope = Math.Tan(secondAngle);
+		double intercept = firstPoint.Y - firstSlope * firstPoint.X;
+		if (firstSlope == secondSlope)
 		{
 			return new Point2D(1000000.0, 1000000.0);
 		}
-		double num4 = (secondPoint.Y - firstPoint.Y + num * firstPoint.X - num2 * secondPoint.X) / (num - num2);
-		double num5 = num * num4 + num3;
-		return new Point2D(num4, num5);
+		double x = (secondPoint.Y - firstPoint.Y + firstSlope * firstPoint.X - secondSlope * secondPoint.X) / (firstSlope - secondSlope);
+		double y = firstSlope * x + intercept;
+		return new Point2D(x, y);
 	}
 
 	public Point2D FindCircumcenter(Point2D first, Point2D second, Point2D third)
 	{
-		Point2D point2D = MidPoint(first, second);
-		Point2D point2D2 = MidPoint(second, third);
+		Point2D firstMid = MidPoint(first, second);
+		Point2D secondMid = MidPoint(second, third);
 		double firstAngle = Math.Atan2(first.Y - second.Y, first.X - second.X) + Math.PI / 2.0;
 		double secondAngle = Math.Atan2(second.Y - third.Y, second.X - third.X) + Math.PI / 2.0;
-		return IntersectLines(point2D, firstAngle, point2D2, secondAngle);
+		return IntersectLines(firstMid, firstAngle, secondMid, secondAngle);
 	}
 
 	public double ArcLength(Point2D center, Point2D start, Point2D end)
 	{
-		double num = Math.Atan2(start.Y - center.Y, start.X - center.X);
-		double y = Math.Atan2(end.Y - center.Y, end.X - center.X);
-		double num2 = DistanceBetween(center, start);
-		double num3 = Math.Max(num, y) - Math.Min(num, y);
-		if (num3 > Math.PI)
+		double startAngle = Math.Atan2(start.Y - center.Y, start.X - center.X);
+		double endAngle = Math.Atan2(end.Y - center.Y, end.X - center.X);
+		double radius = DistanceBetween(center, start);
+		double sweep = Math.Max(startAngle, endAngle) - Math.Min(startAngle, endAngle);
+		if (sweep > Math.PI)
 		{
-			num3 = 2.0 * Math.PI - num3;
+			sweep = 2.0 * Math.PI - sweep;
 		}
-		return Math.Round(num2 * num3, parameters.SegmentXYRound);
+		return Math.Round(radius * sweep, parameters.SegmentXYRound);
 	}
 
 	public double PolarAngleOf(Point2D point)
 	{
-		double num = Math.PI / 2.0;
+		double angle = Math.PI / 2.0;
 		if (point.X != 0.0)
 		{
-			num = Math.Atan2(SemiAxisX * SemiAxisX * point.Y, SemiAxisY * SemiAxisY * point.X);
+			angle = Math.Atan2(SemiAxisX * SemiAxisX * point.Y, SemiAxisY * SemiAxisY * point.X);
 		}
-		if ((point.X >= 0.0 && point.Y < 0.0) || num < 0.0)
+		if ((point.X >= 0.0 && point.Y < 0.0) || angle < 0.0)
 		{
-			num += 2.0 * Math.PI;
+			angle += 2.0 * Math.PI;
 		}
-		return num;
+		return angle;
 	}
 
 	public double ConvertEllipseAngle(double angle)
@@ -351,16 +351,16 @@ internal sealed class ProfileGeometry
 		{
 			return 4.71238898038469;
 		}
-		double num = Math.Atan(SemiAxisY * Math.Tan(angle) / SemiAxisX);
+		double result = Math.Atan(SemiAxisY * Math.Tan(angle) / SemiAxisX);
 		if (angle > Math.PI / 2.0 && angle < 4.71238898038469)
 		{
-			num = num + Math.PI;
+			result = result + Math.PI;
 		}
 		if (angle > 4.71238898038469)
 		{
-			num = num + 2.0 * Math.PI;
+			result = result + 2.0 * Math.PI;
 		}
-		return num;
+		return result;
 	}
 }
 
@@ -454,12 +454,7 @@ internal sealed class HoleDispatcher : HoleBase
 
 		internal bool HasGrooveDepth(Groove groove)
 		{
-			bool side = groove.Side;
-			if (side)
-			{
-				side = (groove.Index >= 0);
-			}
-			return side;
+			return groove.Side && groove.Index >= 0;
 		}
 	}
 }
@@ -539,12 +534,7 @@ internal sealed class DrillBitReport : HoleBase
 
 		internal bool IsGrooveDepthNonNegative(Groove groove)
 		{
-			bool side = groove.Side;
-			if (side)
-			{
-				side = (groove.Index >= 0);
-			}
-			return side;
+			return groove.Side && groove.Index >= 0;
 		}
 	}
 }
