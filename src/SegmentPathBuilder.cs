@@ -17,31 +17,30 @@ internal sealed class SegmentPathBuilder
     private readonly ISpecification specification;
     internal readonly IList<double> distances;
 
-    internal SegmentPathBuilder(IList<ISegment> segCollection, ISpecification draw)
+    internal SegmentPathBuilder(IList<ISegment> segments, ISpecification specification)
     {
-        this.sourceSegments = segCollection;
-        this.specification = draw;
+        this.sourceSegments = segments;
+        this.specification = specification;
         this.distances = new List<double>();
     }
     internal List<ISegment> BuildPath(bool needRealTransition)
     {
-        List<ISegment> list1 = sourceSegments.ToList<ISegment>();
-        Point2D topLeft = this.FindTopLeftPoint(list1);
+        List<ISegment> remaining = sourceSegments.ToList<ISegment>();
+        Point2D topLeft = this.FindTopLeftPoint(remaining);
         // If the highest endpoint lies more than 1 below Wid, the top of the outline is an arc
         // whose apex is not an endpoint, so the path starts from that arc split at its apex.
         ISegment segment = this.specification.Wid - topLeft.Y > 1.0
-            ? this.SplitTopArc(ref list1)
-            : this.TakeNearestSegment(ref list1, topLeft);
+            ? this.SplitTopArc(ref remaining)
+            : this.TakeNearestSegment(ref remaining, topLeft);
 
-        List<ISegment> list2 = new List<ISegment>() { segment };
+        List<ISegment> path = new List<ISegment>() { segment };
 
         Point2D p2 = segment.P2;
-        while (list1.Count > 0)
+        while (remaining.Count > 0)
         {
-            ISegment segment1 = this.TakeNextSegment(ref list1, p2);
-            list2.Add((segment1));
-            p2 = segment1.P2;
-            segment = segment1;
+            ISegment next = this.TakeNextSegment(ref remaining, p2);
+            path.Add(next);
+            p2 = next.P2;
         }
         // Edges are keyed by Side, so two edges with the same Side make ToDictionary throw.
         Dictionary<int, Edge> dictionary = new Dictionary<int, Edge>();
@@ -49,7 +48,7 @@ internal sealed class SegmentPathBuilder
             dictionary = this.specification.Edges.ToDictionary<Edge, int>(edge => edge.Side);
 
         ISegment oldSeg = null;
-        foreach (var newSegment in list2)
+        foreach (var newSegment in path)
         {
             Edge edge;
             if (dictionary.TryGetValue(newSegment.Index, out edge))
@@ -76,14 +75,14 @@ internal sealed class SegmentPathBuilder
         if (needRealTransition && oldSeg != null)
         {
             if (oldSeg.Type == SegType.Arc)
-                oldSeg.P2 = list2[0].P1;
-            if (list2[0].Type == SegType.Arc)
-                list2[0].P1 = oldSeg.P2;
+                oldSeg.P2 = path[0].P1;
+            if (path[0].Type == SegType.Arc)
+                path[0].P1 = oldSeg.P2;
         }
         this.distances.Add(((oldSeg != null ? oldSeg.P2 : null) ?? new Point2D())
-            .Dist(list2[0].P1));
+            .Dist(path[0].P1));
 
-        return list2;
+        return path;
     }
 
     /// <summary>
@@ -93,11 +92,11 @@ internal sealed class SegmentPathBuilder
     /// </summary>
     private Point2D ArcMidPoint(ISegment seg)
     {
-        double num1 = seg.C.Dir(seg.P1);
-        double num2 = seg.C.Dir(seg.P2);
-        if (num2 < num1)
-            num2 += 6.283185307179586;
-        double ang = num1 + (num2 - num1) / 2.0;
+        double beg = seg.C.Dir(seg.P1);
+        double end = seg.C.Dir(seg.P2);
+        if (end < beg)
+            end += Math.Tau;
+        double ang = beg + (end - beg) / 2.0;
         if (seg.RotDir < 0)
             ang += Math.PI;
         return seg.C.PolarPoint(seg.R, ang);
@@ -105,15 +104,12 @@ internal sealed class SegmentPathBuilder
 
     internal ISegment TakeNextSegment(ref List<ISegment> remaining, Point2D source)
     {
-        ISegment segment;
-
         // OrderBy is stable, so on equal distance the earlier segment wins.
-        segment = remaining.OrderBy(candidate => candidate.Dist(source)).First<ISegment>();
+        ISegment segment = remaining.OrderBy(candidate => candidate.Dist(source)).First<ISegment>();
         
         remaining.Remove(segment);
 
-        segment = segment.Direct(source);
-        return segment;
+        return segment.Direct(source);
     }
 
     /// <summary>
@@ -126,22 +122,17 @@ internal sealed class SegmentPathBuilder
         ISegment arc = this.FindTopArc(segments);
         if (arc == null)
             return null;
-        Point2D x = new Point2D(arc.C.X, this.specification.Wid);
+        Point2D top = new Point2D(arc.C.X, this.specification.Wid);
         int index = segments.IndexOf(arc);
         segments.Remove(arc);
-        ISegment oldSeg = Segment.ArcSegment(arc.Index, 0.0, new Point2D(arc.P1), new Point2D(x), new Point2D(arc.C), arc.RotDir);
-        segments.Insert(index, oldSeg);
-        oldSeg = Segment.ArcSegment(arc.Index, 0.0, new Point2D(x), new Point2D(arc.P2), new Point2D(arc.C), arc.RotDir);
-        return oldSeg;
+        segments.Insert(index, Segment.ArcSegment(arc.Index, 0.0, new Point2D(arc.P1), new Point2D(top), new Point2D(arc.C), arc.RotDir));
+        return Segment.ArcSegment(arc.Index, 0.0, new Point2D(top), new Point2D(arc.P2), new Point2D(arc.C), arc.RotDir);
     }
 
     internal ISegment FindTopArc(IList<ISegment> segments)
     {
-        ISegment arc = default;
-        double num1 = default;
-        foreach (ISegment oldSeg in segments)
+        foreach (ISegment arc in segments)
         {
-            arc = oldSeg;
             if (arc.Type != SegType.Arc)
                 continue;
             // A top arc's highest point, C.Y + R, lies within 1 of Wid.
@@ -149,16 +140,16 @@ internal sealed class SegmentPathBuilder
             {
                 if (arc.RotDir == 1)
                 {
-                    num1 = arc.C.Dir(arc.P1);
-                    double num2 = arc.C.Dir(arc.P2);
-                    if (num1 < 1.5707963267948966 || num1 > num2)
+                    double beg = arc.C.Dir(arc.P1);
+                    double end = arc.C.Dir(arc.P2);
+                    if (beg < 1.5707963267948966 || beg > end)
                         return arc;
                 }
                 else
                 {
-                    double num2 = arc.C.Dir(arc.P2);
-                    double num3 = arc.C.Dir(arc.P1);
-                    if (num2 < 1.5707963267948966 || num2 > num3)
+                    double end = arc.C.Dir(arc.P2);
+                    double beg = arc.C.Dir(arc.P1);
+                    if (end < 1.5707963267948966 || end > beg)
                         return arc;
                 }
             }
@@ -168,7 +159,7 @@ internal sealed class SegmentPathBuilder
 
     internal ISegment TakeNearestSegment(ref List<ISegment> segments, Point2D target)
     {
-        List<ISegment> segment = segments
+        List<ISegment> sorted = segments
             .ToLookup<ISegment, double, ISegment>(
                 candidate => candidate.Dist(target),
                 p => p)
@@ -179,10 +170,10 @@ internal sealed class SegmentPathBuilder
                 .ToList<ISegment>();
 
         // At least two candidates are needed to choose between the two nearest.
-        if (segment.Count < 2)
+        if (sorted.Count < 2)
             return null;
-        ISegment first = segment[0];
-        ISegment second = segment[1];
+        ISegment first = sorted[0];
+        ISegment second = sorted[1];
         ISegment seg = this.AngleFromPoint(first, target) < this.AngleFromPoint(second, target) ? first : second;
         segments.Remove(seg);
         return seg.Direct(target);
@@ -197,34 +188,32 @@ internal sealed class SegmentPathBuilder
         Point2D p2 = seg.P1.Dist(pt) < seg.P2.Dist(pt) ? seg.P2 : seg.P1;
         if (seg.Type == SegType.Arc)
             p2 = seg.P3;
-        double num = pt.Dir(p2);
-        if (num < 0.01)
-            num = 6.283185307179586;
-        if (num < 1.5707963267948966)
-            num += 6.283185307179586;
-        return num;
+        double angle = pt.Dir(p2);
+        if (angle < 0.01)
+            angle = Math.Tau;
+        if (angle < 1.5707963267948966)
+            angle += Math.Tau;
+        return angle;
     }
 
     internal Point2D FindTopLeftPoint(IList<ISegment> segments)
     {
-        ISegment segment = default;
         // Coordinates are expected within ±1,000,000.
         double y = -1000000.0;
-        foreach (ISegment oldSeg in segments)
+        foreach (ISegment segment in segments)
         {
-            segment = oldSeg;
             if (segment.P1.Y > y)
                 y = segment.P1.Y;
             if (segment.P2.Y > y)
                 y = segment.P2.Y;
         }
         double x = 1000000.0;
-        foreach (ISegment cli in segments)
+        foreach (ISegment segment in segments)
         {
-            if (Math.Abs(cli.P1.Y - y) < 1.0 && cli.P1.X < x)
-                x = cli.P1.X;
-            if (Math.Abs(cli.P2.Y - y) < 1.0 && cli.P2.X < x)
-                x = cli.P2.X;
+            if (Math.Abs(segment.P1.Y - y) < 1.0 && segment.P1.X < x)
+                x = segment.P1.X;
+            if (Math.Abs(segment.P2.Y - y) < 1.0 && segment.P2.X < x)
+                x = segment.P2.X;
             // An X below 1 is treated as the leftmost possible, so the scan stops.
             if (x < 1.0)
                 break;
