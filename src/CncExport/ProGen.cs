@@ -125,15 +125,15 @@ internal sealed class DetSet
 
 public static class PointExtensions
 {
-    public static System.Windows.Point FlipVertical(this ProGen.CIL.Geometry.Point2D lm, double height)
+    public static System.Windows.Point FlipVertical(this ProGen.CIL.Geometry.Point2D point, double height)
     {
         if (Math.Abs(height) < 0.01)
         {
-            return new System.Windows.Point(lm.X, lm.Y);
+            return new System.Windows.Point(point.X, point.Y);
         }
         else
         {
-            return new System.Windows.Point(lm.X, height - lm.Y);
+            return new System.Windows.Point(point.X, height - point.Y);
         }
     }
 }
@@ -196,7 +196,7 @@ internal sealed class MainController : HoleBase
         {
             if (x.Side == 0)
             {
-                return !(x.Type == 2);
+                return x.Type != 2;
             }
             else
             {
@@ -296,7 +296,7 @@ namespace CncExport
         private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             DateTime now = DateTime.Now;
-            string path = "" + now.ToString("yyyy-MM-dd HH-mm-ss") + ".txt";
+            string path = now.ToString("yyyy-MM-dd HH-mm-ss") + ".txt";
             string contents = e.ExceptionObject.ToString();
 
             System.IO.File.WriteAllText(path, contents);
@@ -346,8 +346,8 @@ namespace CncExport
             #endregion
 
 
-            Bootstrapper.SetResolver(new Func<Type, object>(holder.container.GetInstance));
-            System.Threading.Tasks.Task.Run(new Action(holder.VerifyContainer));
+            Bootstrapper.SetResolver(holder.container.GetInstance);
+            System.Threading.Tasks.Task.Run(holder.VerifyContainer);
         }
 
         [System.Diagnostics.DebuggerNonUserCode()]
@@ -368,7 +368,7 @@ namespace CncExport
         {
             App app = new App();
             app.InitializeComponent();
-            var exitCode = app.Run();
+            app.Run();
         }
 
         [Serializable]
@@ -381,7 +381,7 @@ namespace CncExport
                 SimpleInjector.UnregisteredTypeEventArgs e
             )
             {
-                System.Windows.MessageBoxResult result = System.Windows.MessageBox.Show(
+                System.Windows.MessageBox.Show(
                     string.Format("Brak rejestracji {0}", e.UnregisteredServiceType),
                     string.Format("Brak rejestracji {0}", e.UnregisteredServiceType)
                 );
@@ -487,7 +487,7 @@ namespace ProGen.CIL.Common
     {
         public override string ToString()
         {
-            return ("Lista wierteł");
+            return "Lista wierteł";
         }
     }
 
