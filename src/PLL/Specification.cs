@@ -14,8 +14,8 @@ using ProGen.CIL.Tools;
 namespace ProGen.PLL
 {
     /// <summary>
-    /// Machining data of one panel: size, contour, edges, grooves and holes, read either from a
-    /// detail or from XML, plus the editor commands that act on them.
+    /// Machining data of one panel: size, contour, edges, grooves and holes, read from XML, plus
+    /// the editor commands that act on them.
     /// </summary>
     public class Specification : ISpecification
     {
@@ -390,14 +390,12 @@ namespace ProGen.PLL
                 return new string[] { };
 
             // Rows follow the 32 mm system step, the one ReadData's filter keeps holes on.
-            var firstDistance = SystemStep;
-
             var hole = result.OrderByDescending(t => t.X).First();
             // Keeps holes in the row of the rightmost hole (Y within 0.1) whose X offset from it
             // is a whole multiple of the lock distance. With a distance of 32 and the rightmost
             // hole at X = 100, X = 36 gives -64 % 32 = 0 and stays, while X = 50 gives -18 and
             // goes.
-            result = result.Where(t => Math.Abs(t.Y - hole.Y) < 0.1 && Math.Abs((t.X - hole.X) % firstDistance) < 0.1).
+            result = result.Where(t => Math.Abs(t.Y - hole.Y) < 0.1 && Math.Abs((t.X - hole.X) % SystemStep) < 0.1).
                 ToArray();
 
             var hashArray = result.Select(t => t.Hash).Distinct().ToArray();
@@ -417,12 +415,10 @@ namespace ProGen.PLL
             if (result.Length == 0)
                 return new string[] { };
 
-            var secondDistance = SystemStep;
-
             hole = result.OrderByDescending(t => t.X).First();
             // The last pass keeps holes spaced from the rightmost one by whole multiples of the
             // system step.
-            result = result.Where(t => Math.Abs((t.X - hole.X) % secondDistance) < 0.1).ToArray();
+            result = result.Where(t => Math.Abs((t.X - hole.X) % SystemStep) < 0.1).ToArray();
 
             return result.Select(t => t.Hash).Distinct().ToArray();
         }
@@ -472,14 +468,13 @@ namespace ProGen.PLL
         private IEnumerable<IHole> ReadHoles(IEnumerable<XElement> nodes)
         {
             var holes = new List<IHole>();
-            var origHoles = new List<IHole>();
 
             foreach (var node in nodes)
             {
-                var _nodeSide = node.Attribute("Side");
-                if (_nodeSide != null)
+                var sideAttribute = node.Attribute("Side");
+                if (sideAttribute != null)
                 {
-                    var nodeSide = _nodeSide.Value.ToType<int>();
+                    var nodeSide = sideAttribute.Value.ToType<int>();
 
                     // Sides 7 to 10 also carry R, Dir and Angle. Every other side reads Kind and
                     // IsRound and sets those three to 0. A node without a Side attribute is
@@ -498,11 +493,11 @@ namespace ProGen.PLL
                         // Reuses the diameter and depth of an already loaded hole at the same X
                         // and Y. When Holes is null or no hole matches, both values come from the
                         // XML.
-                        var h = Holes?.FirstOrDefault(t => Math.Abs(t.X - nodeX).IsEqual(0) && Math.Abs(t.Y - nodeY).IsEqual(0));
+                        var loaded = Holes?.FirstOrDefault(t => Math.Abs(t.X - nodeX).IsEqual(0) && Math.Abs(t.Y - nodeY).IsEqual(0));
 
                         var hole = new Hole(
-                            h != null ? h.Dia : node.Attribute("Dia").Value.ToType<double>(),
-                            h != null ? h.Dep : node.Attribute("Dep").Value.ToType<double>(),
+                            loaded != null ? loaded.Dia : node.Attribute("Dia").Value.ToType<double>(),
+                            loaded != null ? loaded.Dep : node.Attribute("Dep").Value.ToType<double>(),
                             nodeX,
                             nodeY,
                             nodeZ,
@@ -513,7 +508,7 @@ namespace ProGen.PLL
                             nodeDir,
                             nodeAngle);
 
-                        origHoles.Add(hole);
+                        holes.Add(hole);
 
                         #endregion
                     }
@@ -534,14 +529,12 @@ namespace ProGen.PLL
                             0,
                             0);
 
-                        origHoles.Add(hole);
+                        holes.Add(hole);
 
                         #endregion
                     }
                 }
             }
-
-            holes.AddRange(origHoles);
 
             return holes;
         }

@@ -184,49 +184,49 @@ public class Contour : IContour
                     break;
 
                 case "ARC":
-                    var ala = new ProfileGeometry(singleNode);
-                    var center = ala.ApplyTransform(ala.FirstPoint);
-                    var cPoints = ala.ApplyTransform(ala.SecondPoint);
-                    var ePoints = ala.ApplyTransform(ala.ThirdPoint);
-                    ala.SemiAxisX = Math.Round(ala.DistanceBetween(center, cPoints), this.par.SegmentXYRound);
-                    ala.SemiAxisY = Math.Round(ala.DistanceBetween(center, ePoints), this.par.SegmentXYRound);
-                    var startEllipse = ala.PointOnEllipse(ala.Width);
-                    var endEllipse = ala.PointOnEllipse(ala.Height);
-                    var angle = ala.Height - ala.Width;
+                    var arc = new ProfileGeometry(singleNode);
+                    var center = arc.ApplyTransform(arc.FirstPoint);
+                    var xAxisEnd = arc.ApplyTransform(arc.SecondPoint);
+                    var yAxisEnd = arc.ApplyTransform(arc.ThirdPoint);
+                    arc.SemiAxisX = Math.Round(arc.DistanceBetween(center, xAxisEnd), this.par.SegmentXYRound);
+                    arc.SemiAxisY = Math.Round(arc.DistanceBetween(center, yAxisEnd), this.par.SegmentXYRound);
+                    var startEllipse = arc.PointOnEllipse(arc.Width);
+                    var endEllipse = arc.PointOnEllipse(arc.Height);
+                    var angle = arc.Height - arc.Width;
                     angle = angle < 0 ? angle + Math.PI * 2 : angle;
-                    var midEllipse = ala.PointOnEllipse(ala.Width + angle / 2);
-                    var cnvp = ala.ApplySecondaryTransform(startEllipse);
-                    var cnep = ala.ApplySecondaryTransform(endEllipse);
-                    var cntrc = ala.ApplySecondaryTransform(midEllipse);
+                    var midEllipse = arc.PointOnEllipse(arc.Width + angle / 2);
+                    var start = arc.ApplySecondaryTransform(startEllipse);
+                    var end = arc.ApplySecondaryTransform(endEllipse);
+                    var mid = arc.ApplySecondaryTransform(midEllipse);
 
                     // Semi-axes equal within 0.01 are read as a circle. Any other shape is
                     // approximated by circular arcs in CurveSegment.
-                    if (Math.Abs(ala.SemiAxisX - ala.SemiAxisY) < 0.01)
+                    if (Math.Abs(arc.SemiAxisX - arc.SemiAxisY) < 0.01)
                     {
-                        var p2 = new Point2D(ala.FirstPoint.X, ala.FirstPoint.Y);
-                        var p1 = new Point2D(cnvp.X, cnvp.Y);
-                        var p0 = new Point2D(cnep.X, cnep.Y);
+                        var p2 = new Point2D(arc.FirstPoint.X, arc.FirstPoint.Y);
+                        var p1 = new Point2D(start.X, start.Y);
+                        var p0 = new Point2D(end.X, end.Y);
 
-                        DefSegments.Add(Segment.ArcSegment(ala.Count, ala.Length, p1, p0, p2, cntrc));
+                        DefSegments.Add(Segment.ArcSegment(arc.Count, arc.Length, p1, p0, p2, mid));
 
                         // A full circle with coincident ends is stored as four quarter arcs going
                         // top, left, bottom, right, so every piece has distinct ends. DefSegments
                         // still keeps the single arc.
-                        if (Math.Abs(angle - Math.PI * 2) < 0.01 && ala.DistanceBetween(p1, p0) < 0.01)
+                        if (Math.Abs(angle - Math.PI * 2) < 0.01 && arc.DistanceBetween(p1, p0) < 0.01)
                         {
-                            segments.Add(Segment.ArcSegment(ala.Count, ala.Length / 4, new Point2D(p2.X, p2.Y + ala.SemiAxisX), new Point2D(p2.X - ala.SemiAxisX, p2.Y), p2, 1));
-                            segments.Add(Segment.ArcSegment(ala.Count, ala.Length / 4, new Point2D(p2.X - ala.SemiAxisX, p2.Y), new Point2D(p2.X, p2.Y - ala.SemiAxisX), p2, 1));
-                            segments.Add(Segment.ArcSegment(ala.Count, ala.Length / 4, new Point2D(p2.X, p2.Y - ala.SemiAxisX), new Point2D(p2.X + ala.SemiAxisX, p2.Y), p2, 1));
-                            segments.Add(Segment.ArcSegment(ala.Count, ala.Length / 4, new Point2D(p2.X + ala.SemiAxisX, p2.Y), new Point2D(p2.X, p2.Y + ala.SemiAxisX), p2, 1));
+                            segments.Add(Segment.ArcSegment(arc.Count, arc.Length / 4, new Point2D(p2.X, p2.Y + arc.SemiAxisX), new Point2D(p2.X - arc.SemiAxisX, p2.Y), p2, 1));
+                            segments.Add(Segment.ArcSegment(arc.Count, arc.Length / 4, new Point2D(p2.X - arc.SemiAxisX, p2.Y), new Point2D(p2.X, p2.Y - arc.SemiAxisX), p2, 1));
+                            segments.Add(Segment.ArcSegment(arc.Count, arc.Length / 4, new Point2D(p2.X, p2.Y - arc.SemiAxisX), new Point2D(p2.X + arc.SemiAxisX, p2.Y), p2, 1));
+                            segments.Add(Segment.ArcSegment(arc.Count, arc.Length / 4, new Point2D(p2.X + arc.SemiAxisX, p2.Y), new Point2D(p2.X, p2.Y + arc.SemiAxisX), p2, 1));
                         }
                         else
                         {
-                            segments.Add(Segment.ArcSegment(ala.Count, ala.Length, p1, p0, p2, cntrc));
+                            segments.Add(Segment.ArcSegment(arc.Count, arc.Length, p1, p0, p2, mid));
                         }
                     }
                     else
                     {
-                        this.CurveSegment(startEllipse, endEllipse, ala, ref segments);
+                        this.CurveSegment(startEllipse, endEllipse, arc, ref segments);
                     }
                     break;
             }
@@ -455,12 +455,12 @@ public class Contour : IContour
         }
 
         var sg = this.Segments.ToList();
-        Dictionary<int, Edge> zz = new();
+        Dictionary<int, Edge> edges = new();
         if (this.spec.Edges?.Any() == true)
         {
             // Edges are matched to segments by Side equal to Index. A duplicate Side makes
             // ToDictionary throw.
-            zz = this.spec.Edges.ToDictionary(x => x.Side);
+            edges = this.spec.Edges.ToDictionary(x => x.Side);
         }
 
         // Point starts far away so the walk runs at least once. Each step takes the next segment
@@ -483,7 +483,7 @@ public class Contour : IContour
                     throw new ArgumentOutOfRangeException();
             }
 
-            if (zz.TryGetValue(cseg.Index, out var val))
+            if (edges.TryGetValue(cseg.Index, out var val))
             {
                 cseg.Edge = val;
             }
@@ -491,21 +491,21 @@ public class Contour : IContour
             k.Add(cseg);
 
             sg.Remove(seg);
-            foreach (var sex in sg)
+            foreach (var candidate in sg)
             {
-                if (sex.Near(point))
+                if (candidate.Near(point))
                 {
-                    seg = sex.Direct(point); // сегментов направлены к точке point 
+                    seg = candidate.Direct(point); // сегментов направлены к точке point 
                     swd = point;
-                    sg.Remove(sex);
+                    sg.Remove(candidate);
                     break;
                 }
 
-                else if (Segments.Count == 2 && sex != seg)
+                else if (Segments.Count == 2 && candidate != seg)
                 {
-                    seg = sex.Direct(point);
+                    seg = candidate.Direct(point);
                     swd = point;
-                    sg.Remove(sex);
+                    sg.Remove(candidate);
                     break;
                 }
             }
@@ -714,14 +714,14 @@ public class Contour : IContour
         // 5, c2 (8,0), r2 5, d 8 gives (25-25+64)/(2·8·5) = 0.8, a = 36.87°, crossings (4, 3) and
         // (4, -3).
         var a = Math.Acos((((r1 * r1) - (r2 * r2)) + (d * d)) / (2 * d) / r1);
-        var xxx = c1.Dir(c2);
-        if (xxx < 0)
+        var centreDir = c1.Dir(c2);
+        if (centreDir < 0)
         {
-            xxx += Math.PI * 2;
+            centreDir += Math.PI * 2;
         }
 
-        var cr1 = c1.PolarPoint(r1, xxx + a);
-        var cr2 = c1.PolarPoint(r1, xxx - a);
+        var cr1 = c1.PolarPoint(r1, centreDir + a);
+        var cr2 = c1.PolarPoint(r1, centreDir - a);
         var d1 = p1.Dist(cr1);
         var d2 = p1.Dist(cr2);
         // Of the two crossings, the one nearer the old end p1 is kept, so the joint stays where

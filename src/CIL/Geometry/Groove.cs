@@ -348,12 +348,12 @@ namespace ProGen.CIL.Geometry
         /// detail must be the panel this groove belongs to. Contour segments are rotated by their
         /// own Rotate.
         /// </summary>
-        public void Rotate(RotationDir TM)
+        public void Rotate(RotationDir dir)
         {
-            Contour = Contour.Select(a => a.Rotate(TM)).ToList();
+            Contour = Contour.Select(a => a.Rotate(dir)).ToList();
 
-            if (TM == RotationDir.Turn) { Side = !Side; }
-            switch (TM)
+            if (dir == RotationDir.Turn) { Side = !Side; }
+            switch (dir)
             {
                 case RotationDir.Left:
                     // Left maps (x, y) to (Len - y, x). The axis swaps between vertical and
@@ -388,7 +388,7 @@ namespace ProGen.CIL.Geometry
                     }
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException(nameof(TM), TM, null);
+                    throw new ArgumentOutOfRangeException(nameof(dir), dir, null);
             }
 
         }

@@ -61,14 +61,12 @@ namespace ProGen.CIL.Geometry
         /// </summary>
         public double StartAngle()
         {
-            var ang = angle(P1) * 180 / Math.PI;
-            return ang;
+            return angle(P1) * 180 / Math.PI;
         }
 
         public double StopAngle()
         {
-            var ang = angle(P2) * 180 / Math.PI;
-            return ang;
+            return angle(P2) * 180 / Math.PI;
         }
 
         public void SetRotDir()//P3 можно пересчитывать по формуле дуга в дугу, наверное ничего делать не надо
