@@ -35,36 +35,35 @@ namespace ProGen.PLL
 
         public void Add(string key)
         {
-            var s = CncFileName;
-            string v;
+            string token;
             // Known keys map to stored tokens, and two of them pick a different token depending on
             // ReplaceDot. Any other key is appended as literal text.
             if (key == EmbeddedStrings.LookupString(1733600685))
             {
-                v = ReplaceDot ? EmbeddedStrings.LookupString(1733593683) : EmbeddedStrings.LookupString(1733593718);
+                token = ReplaceDot ? EmbeddedStrings.LookupString(1733593683) : EmbeddedStrings.LookupString(1733593718);
             }
             else if (key == EmbeddedStrings.LookupString(1733600642))
             {
-                v = ReplaceDot ? EmbeddedStrings.LookupString(1733593694) : EmbeddedStrings.LookupString(1733593669);
+                token = ReplaceDot ? EmbeddedStrings.LookupString(1733593694) : EmbeddedStrings.LookupString(1733593669);
             }
             else if (key == EmbeddedStrings.LookupString(1733600657))
             {
-                v = EmbeddedStrings.LookupString(1733593637);
+                token = EmbeddedStrings.LookupString(1733593637);
             }
             else if (key == EmbeddedStrings.LookupString(1733599850))
             {
-                v = EmbeddedStrings.LookupString(1733593656);
+                token = EmbeddedStrings.LookupString(1733593656);
             }
             else if (key == EmbeddedStrings.LookupString(1733599863))
             {
-                v = EmbeddedStrings.LookupString(1733593606);
+                token = EmbeddedStrings.LookupString(1733593606);
             }
             else
             {
-                v = key;
+                token = key;
             }
             // Always appends, so the pattern only grows until Clear.
-            CncFileName = s + v;
+            CncFileName += token;
         }
 
         protected void OnCncFileNameChanged()

@@ -94,10 +94,7 @@ namespace ProGen.PLL
             }
 
             return string.Format(
-                "{0}x{1}; {2}; {3}; X={4}; Y={5}; {6}", new object[]
-                {
-                    Dia, Dep, Type, htype, X, Y, hside
-                });
+                "{0}x{1}; {2}; {3}; X={4}; Y={5}; {6}", Dia, Dep, Type, htype, X, Y, hside);
         }
 
         [Command(false)]

@@ -95,12 +95,12 @@ namespace ProGen.PLL
                 side, 
                 type
             }));
-            type = Expression.Parameter(typeof(string), "key");
+            var key = Expression.Parameter(typeof(string), "key");
             FactoryInit = ViewModelSource.Factory(Expression.Lambda<Func<string, HoleReplace>>(
                 Expression.New(typeof(HoleReplace).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[]
                 {
                     typeof(string)
-                }, null), new Expression[] { type }), new[] { type }));
+                }, null), new Expression[] { key }), new[] { key }));
         }
 
         /// <summary>
@@ -146,10 +146,7 @@ namespace ProGen.PLL
 
         public override string ToString()
         {
-            return string.Format("D{0}xL{1} {2} --> D{3}xL{4} {5}", new object[]
-            {
-                Dia, Dep, Type, NewDia, NewDep, NewType
-            });
+            return string.Format("D{0}xL{1} {2} --> D{3}xL{4} {5}", Dia, Dep, Type, NewDia, NewDep, NewType);
         }
     }
 }

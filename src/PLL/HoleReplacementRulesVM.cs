@@ -34,8 +34,8 @@ namespace ProGen.PLL
                 {
                     // The flag is 1 only for Side 1 to 4, else 0. It is part of the grouping key,
                     // so otherwise equal holes on those sides are listed separately.
-                    var depth = (hole).Side > 0 && (hole).Side < 5 ? 1 : 0;
-                    var key = string.Format("{0}::{1}::{2}::{3}", depth, hole.Dia, hole.Dep, hole.Type);
+                    var side = hole.Side > 0 && hole.Side < 5 ? 1 : 0;
+                    var key = string.Format("{0}::{1}::{2}::{3}", side, hole.Dia, hole.Dep, hole.Type);
                     // Only the first hole with a given key makes a row; later duplicates are
                     // skipped.
                     if (dict.ContainsKey(key)) continue;
@@ -43,10 +43,10 @@ namespace ProGen.PLL
                     {
                         // A rule is stored as "Key: NewKey", so a rule whose text begins with this
                         // hole's Key restores the replacement the user saved before.
-                        var withRule = Rules.FirstOrDefault(t => t.StartsWith((hole).Key));
+                        var withRule = Rules.FirstOrDefault(t => t.StartsWith(hole.Key));
                         if (withRule == null)
                         {
-                            dict.Add(key,HoleReplace.Factory(hole.Dia, hole.Dep, depth, hole.Type)); 
+                            dict.Add(key,HoleReplace.Factory(hole.Dia, hole.Dep, side, hole.Type)); 
                         }
                         else
                         {
@@ -55,7 +55,7 @@ namespace ProGen.PLL
                     }
                     else
                     {
-                        dict.Add(key,HoleReplace.Factory(hole.Dia, hole.Dep, depth, hole.Type));  
+                        dict.Add(key,HoleReplace.Factory(hole.Dia, hole.Dep, side, hole.Type));  
                     }
                     
                 }

@@ -35,7 +35,7 @@ namespace ProGen.PLL
             // step is created.
             if( _par.RouterList is null || !_par.RouterList.Any( ) )
             {
-                _message.Error( "Создание этапа маршрута.", "Ошибка.", new object[] { } );
+                _message.Error( "Создание этапа маршрута.", "Ошибка." );
                 return null;
             }
 

@@ -100,7 +100,7 @@ namespace ProGen.UIL.Behaviors
         {
             _autoWidth = new BarCheckItem { IsChecked = true };
             _autoWidth.Content = "Компактный вид таблицы";
-            _autoWidth.ItemClick += OnAutoWidtnChanged;
+            _autoWidth.ItemClick += OnAutoWidthChanged;
 
             _showTotalSummary = new BarCheckItem { IsChecked = false };
             _showTotalSummary.Content = "Итоги";
@@ -129,7 +129,7 @@ namespace ProGen.UIL.Behaviors
 
         private void ClearColumnMenu()
         {
-            _autoWidth.ItemClick -= OnAutoWidtnChanged;
+            _autoWidth.ItemClick -= OnAutoWidthChanged;
             _showTotalSummary.ItemClick -= OnTotalSummaryChanged;
             _saveLayout.ItemClick -= SaveLayoutClick;
             _clearLayout.ItemClick -= ClearLayoutClick;
@@ -164,7 +164,7 @@ namespace ProGen.UIL.Behaviors
                 LoadLayout();
         }
 
-        private void OnAutoWidtnChanged(object sender, ItemClickEventArgs e)
+        private void OnAutoWidthChanged(object sender, ItemClickEventArgs e)
         {
             Table.AutoWidth = (bool)_autoWidth.IsChecked;
         }

@@ -41,7 +41,7 @@ namespace ProGen.UIL.Behaviors
             if (_main.SelectedDet == null)
                 return;
             var step = AssociatedGrid.SelectedPropertyValue as RouteStep;
-            _main.SelectedDet.ActiveEditor = step != null ? true : false;
+            _main.SelectedDet.ActiveEditor = step != null;
             _main.SelectedDet.ActiveStep = step;
         }
     }

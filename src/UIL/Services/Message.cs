@@ -35,13 +35,13 @@ namespace ProGen.UIL.Services
             // The message is used as a format string only when arguments are given, so braces in a
             // message without arguments are shown as is.
             if (pars?.Length > 0)
-                _dispatcherService.BeginInvoke((() =>
+                _dispatcherService.BeginInvoke(() =>
                     _notificationService
                         .CreatePredefinedNotification(title, string.Format(message, pars), null, null)
-                        .ShowAsync()));
+                        .ShowAsync());
             else
-                _dispatcherService.BeginInvoke((() =>
-                    _notificationService.CreatePredefinedNotification(title, message, null, null).ShowAsync()));
+                _dispatcherService.BeginInvoke(() =>
+                    _notificationService.CreatePredefinedNotification(title, message, null, null).ShowAsync());
         }
 
         public void Error(string title, string message, params object[] pars)
@@ -49,12 +49,12 @@ namespace ProGen.UIL.Services
             // Error boxes are also posted to the dispatcher, so Error returns at once without
             // waiting for the user.
             if (pars?.Length > 0)
-                _dispatcherService.BeginInvoke((() =>
+                _dispatcherService.BeginInvoke(() =>
                     _messageBoxService.Show(string.Format(message, pars), title, MessageBoxButton.OK,
-                        MessageBoxImage.Hand)));
+                        MessageBoxImage.Hand));
             else
-                _dispatcherService.BeginInvoke((() =>
-                    _messageBoxService.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Hand)));
+                _dispatcherService.BeginInvoke(() =>
+                    _messageBoxService.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Hand));
         }
 
         /// <summary>
